@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class sbSpeedLinesAnimManager : MonoBehaviour 
+{
+
+	public void HandleSpeedLinesAnimationEND()
+	{
+	}
+
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class sbTutorialGadget : MonoBehaviour {	
+	void OnTutorialOver()
+	{
+		Destroy (gameObject);	
+	}
+}
