@@ -91,10 +91,10 @@ public class sbCell : MonoBehaviour
         return cell;
     }
 
-    protected static sbCell LoadPrefab<T>(GameObject parent, sbCell.Type cellType) where T : sbCell
+    protected static T LoadPrefab<T>(GameObject parent, sbCell.Type cellType) where T : sbCell
     {
         GameObject prefab = NGUITools.AddChild(parent, (GameObject)Resources.Load("Game/Cell")) as GameObject;
-        sbCell cell = (sbCell)prefab.AddComponent<T>();
+        T cell = prefab.AddComponent<T>();
         cell.type = cellType;
         cell.background = prefab.transform.FindChild("Background").GetComponent<SpriteRenderer>();
         return cell;

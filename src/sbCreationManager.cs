@@ -88,6 +88,7 @@ public class sbCreationManager : SingletonMonoBehaviour<sbCreationManager>
     public List<Sprite> bubbleIcons = new List<Sprite>();
     public List<Sprite> numberIcons = new List<Sprite>();
 
+    public enum ButtonAsset { unselected, selected }
     public List<Sprite> buttonAssets = new List<Sprite>();
 
     public Color enabledColor;

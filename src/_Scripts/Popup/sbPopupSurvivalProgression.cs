@@ -35,7 +35,7 @@ public class sbPopupSurvivalProgression : sbPopup
 			_nodes[i].transform.localScale = new Vector3(scaleFactor, scaleFactor);
 			_nodes[i].transform.localPosition = pos;
 
-			if(level.levelType == sbLevel.LevelType.normal) {
+			if(level.levelType == sbLevel.LevelType.survival) {
 				_nodes[i].transform.Find("Glow").gameObject.GetComponent<UISprite>().color = glowColor;
 			}else if(level.levelType == sbLevel.LevelType.boss) {
 				_nodes[i].transform.Find("Glow").gameObject.GetComponent<UISprite>().color = bossGlowColor;
@@ -44,7 +44,7 @@ public class sbPopupSurvivalProgression : sbPopup
 			pos.x += distFactor;
 			
 			if(i < _currentLevelId) {
-				if(level.levelType == sbLevel.LevelType.normal) {
+				if(level.levelType == sbLevel.LevelType.survival) {
 					_nodes[i].transform.FindChild("Done").gameObject.SetActive(true);
 				}else if(level.levelType == sbLevel.LevelType.boss) {
 					_nodes[i].transform.FindChild("Done_Boss").gameObject.SetActive(true);
@@ -52,7 +52,7 @@ public class sbPopupSurvivalProgression : sbPopup
 				
 				_nodes[i].GetComponent<Animator>().enabled = false;
 			}else if(i == _currentLevelId) {
-				if(level.levelType == sbLevel.LevelType.normal) {
+				if(level.levelType == sbLevel.LevelType.survival) {
 					_nodes[i].transform.FindChild("Done").gameObject.SetActive(true);
 					_nodes[i].GetComponent<Animator>().SetTrigger("Appear");
 				}else if(level.levelType == sbLevel.LevelType.boss) {

@@ -133,7 +133,7 @@ public class sbBubble : sbCell
             sbLevel.Instance.maxNumOfTargets += 1;
         }
 
-		if( (sbLevel.Instance.isTutorial() == false) && (sbLevel.Instance.levelType == sbLevel.LevelType.levelMap) && (bubbleType == BubbleType.bubbleNormal) )
+		if( (sbLevel.Instance.isTutorial() == false) && (sbLevel.Instance.levelType != sbLevel.LevelType.editor && sbLevel.Instance.levelType != sbLevel.LevelType.editorPlay) && (bubbleType == BubbleType.bubbleNormal) )
 		{
 	        BubbleType t = BubbleGiftRandomizer();
 	        if (t == BubbleType.bubbleGift)

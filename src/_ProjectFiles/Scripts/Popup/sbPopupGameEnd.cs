@@ -139,7 +139,7 @@ public class sbPopupGameEnd : sbPopup
 				coinsGained.GetComponent<sbLabelUpdater>().Set(coinsGained, 0, _coinsGained, 2.0f, "N0");
 			}
 			
-			if(SingletonMonoBehaviour<sbLevel>.Instance.levelType != sbLevel.Type.survival)
+			if(SingletonMonoBehaviour<sbLevel>.Instance.levelType != sbLevel.LevelType.survival)
 			{
 				StartCoroutine("UpdateLightBulbs");
 			}

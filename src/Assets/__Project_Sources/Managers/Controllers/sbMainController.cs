@@ -302,7 +302,7 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 	
 	#region Scenes Methods
 		
-	public void LoadMenu(string prefabName, bool showLoading)
+	public void LoadMenu(string prefabName, bool showLoading = false)
 	{
 		if(!isLoading)
 		{
