@@ -45,7 +45,7 @@ public class SpringPanel : MonoBehaviour
 	void Update()
 	{
 		float now = Time.realtimeSinceStartup;
-		Vector3 p = Vector3.Lerp(transform.localPosition, target, 1f - Mathf.Exp(-strength * (now - last)));
+		Vector3 p = Vector3.Lerp(transform.localPosition, target, 1f - (float)System.Math.Exp(-strength * (now - last)));
 		last = now;
 		if ((p - target).sqrMagnitude < 0.25f) { p = target; enabled = false; }
 		transform.localPosition = p;

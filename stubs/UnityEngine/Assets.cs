@@ -29,8 +29,6 @@ namespace UnityEngine
 		public override int width { get { return w; } }
 		public override int height { get { return h; } }
 
-		public Color[] GetPixels() { return Array.ConvertAll(pixels, c => (Color)c); }
-		public void SetPixels(Color[] colors) { pixels = Array.ConvertAll(colors, c => (Color32)c); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 		public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
 		public bool Resize(int width, int height) { w = width; h = height; pixels = new Color32[w * h]; return true; }

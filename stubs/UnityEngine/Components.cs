@@ -30,21 +30,17 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public Color color = Color.white;
 	}
 
 	public class GUITexture : Behaviour
 	{
 		public Texture texture;
-		public Rect pixelInset;
-		public Color color = Color.gray;
 	}
 
 	/// Keeps its parameters; a trigger stays set until ResetTrigger. A copy starts with none, as in Unity.
 	public class Animator : Behaviour
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
-		public float speed = 1f;
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
 		T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
@@ -62,7 +58,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, mute;
 		bool playing;
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = clip != null; }
@@ -141,8 +137,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
-		public float orthographicSize = 1f, depth, nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public int cullingMask = -1;
+		public float orthographicSize = 1f;
 
 		public static Camera main
 		{
@@ -151,11 +146,6 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			return new Ray(transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, 0), Vector3.forward);
-		}
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			Vector3 d = p - transform.position;
-			return new Vector3(d.x + Screen.width / 2f, d.y + Screen.height / 2f, d.z);
 		}
 	}
 

@@ -55,12 +55,20 @@ namespace UnityEngine
 			Input.Reset();
 		}
 
+		/// A type by name, in the loaded assemblies or the ones beside the program (the game's scripts).
 		public static Type FindType(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			for (int pass = 0; pass < 2; pass++)
 			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null) return t;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
+					if (t != null) return t;
+				}
+				if (pass == 0)
+					foreach (string dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+						try { AssemblyName n = AssemblyName.GetAssemblyName(dll); if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == n.Name)) Assembly.Load(n); }
+						catch (Exception) { }
 			}
 			return null;
 		}
@@ -166,7 +174,7 @@ namespace UnityEngine
 				IEnumerator top = r.stack.Peek();
 				bool more;
 				try { more = top.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); more = false; r.stack.Clear(); }
+				catch (Exception e) { Debug.LogException(e); more = false; r.stack.Clear(); r.stack.Push(top); }
 				if (r.done) return;
 				if (!more) { r.stack.Pop(); continue; }
 				object y = top.Current;

@@ -17,6 +17,7 @@ namespace UnityEngine
 		public string tag { get; set; }
 		public int layer { get; set; }
 		public Transform transform { get; private set; }
+		public GameObject gameObject { get { return this; } }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }

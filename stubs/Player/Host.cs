@@ -1,0 +1,172 @@
+// Stand-in for the Unity player (the host program, not on this machine): builds scene 0 (the Android splash) and
+// scene 1 (the scene the game expects), runs frames of 1/60 s and plays the user's typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Host
+{
+	const float FrameTime = 1f / 60f;
+	static int pendingLevel = -1;
+	public static bool quit { get; private set; }
+
+	/// Starts the player as the Android build does: scene 0, whose splash script loads scene 1.
+	public static void Boot()
+	{
+		Engine.ClearScene(true);
+		quit = false;
+		Application.onQuit = () => quit = true;
+		Application.onLoadLevel = level => pendingLevel = level;
+		LoadLevel(0);
+		Frame();
+	}
+
+	static void LoadLevel(int level)
+	{
+		Engine.ClearScene(false);
+		if (level == 0)
+		{
+			var splash = new GameObject("SplashScreen", typeof(GUITexture));
+			splash.AddComponent<AndroidSplashScreen>().tex = splash.GetComponent<GUITexture>();
+			return;
+		}
+		var camera = new GameObject("Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().orthographic = true;
+		camera.AddComponent<UICamera>();
+		new GameObject("MainController", typeof(sbMainController));
+		new GameObject("SoundManager", typeof(AudioSource), typeof(sbSoundManager));
+	}
+
+	/// One frame, then the scene that Application.LoadLevel asked for.
+	public static void Frame()
+	{
+		Engine.Frame(FrameTime);
+		if (pendingLevel < 0) return;
+		int level = pendingLevel;
+		pendingLevel = -1;
+		LoadLevel(level);
+	}
+
+	public static void Wait(float seconds)
+	{
+		for (int n = (int)Math.Round(seconds / FrameTime); n > 0 && !quit; n--) Frame();
+	}
+
+	/// PATH is a "/" path from a root object, or the name of an active object.
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+		foreach (GameObject root in Engine.Roots)
+			if (root.name == parts[0] && root.activeInHierarchy)
+			{
+				Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+				if (t != null) return t.gameObject;
+			}
+		return Engine.AllObjects(false).FirstOrDefault(g => g.activeInHierarchy && g.name == path);
+	}
+
+	/// Press and release as a touch would, on the object's collider or, without one, the collider under its point.
+	public static string Click(string path)
+	{
+		GameObject go = Find(path);
+		if (go == null) return "no active object " + path;
+		Vector3 point = go.transform.position;
+		GameObject target = go;
+		if (!HasCollider(go))
+			target = Engine.AllObjects(false).Where(g => g.activeInHierarchy && HasCollider(g) && Contains(g, point)).LastOrDefault();
+		if (target == null) return "nothing to touch at " + path;
+		UICamera.Press(target, true);
+		Frame();
+		UICamera.Press(target, false);
+		UICamera.Click(target);
+		Frame();
+		return "clicked " + PathOf(target);
+	}
+	static bool HasCollider(GameObject g)
+	{
+		Collider c = g.GetComponent<Collider>();
+		return (c != null && c.enabled) || g.GetComponent<Collider2D>() != null;
+	}
+	static bool Contains(GameObject g, Vector3 p)
+	{
+		Collider c = g.GetComponent<Collider>();
+		if (c != null) return c.bounds.Contains(new Vector3(p.x, p.y, c.bounds.center.z));
+		return g.GetComponent<Collider2D>().OverlapPoint(new Vector2(p.x, p.y));
+	}
+
+	public static string PathOf(GameObject go)
+	{
+		string p = go.name;
+		for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+		return "/" + p;
+	}
+
+	/// The active objects under a path, with the labels' texts and the buttons' handlers.
+	public static string Tree(string path)
+	{
+		var w = new StringWriter();
+		IEnumerable<GameObject> tops = string.IsNullOrEmpty(path) ? Engine.Roots.Where(r => r.activeSelf) : new[] { Find(path) }.Where(g => g != null);
+		foreach (GameObject top in tops) Print(w, top, 0);
+		return w.ToString();
+	}
+	static void Print(TextWriter w, GameObject go, int depth)
+	{
+		string line = new string(' ', depth * 2) + go.name;
+		UILabel label = go.GetComponent<UILabel>();
+		if (label != null && label.enabled) line += " \"" + (label.text ?? "").Replace("\n", "\\n") + "\"";
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField("functionName");
+			if (f != null) line += " [" + c.GetType().Name + ": " + f.GetValue(c) + "]";
+		}
+		w.WriteLine(line);
+		foreach (Transform child in go.transform)
+			if (child.gameObject.activeSelf) Print(w, child.gameObject, depth + 1);
+	}
+
+	public static void Pause(bool paused)
+	{
+		foreach (GameObject root in Engine.Roots) root.BroadcastMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+		Frame();
+	}
+
+	/// Runs one typed command and returns what it did.
+	public static string Execute(string line)
+	{
+		line = line.Trim();
+		int space = line.IndexOf(' ');
+		string cmd = space < 0 ? line : line.Substring(0, space);
+		string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+		switch (cmd)
+		{
+			case "": return "";
+			case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return "waited " + arg + " s";
+			case "tree": return Tree(arg);
+			case "click": return Click(arg);
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+				Frame();
+				return "pressed " + arg;
+			case "answer":
+				NativeBridge.Answer(arg);
+				Frame();
+				return "answered " + arg;
+			case "url":
+				FacebookCombo.launchUrl = arg;
+				Pause(true);
+				Pause(false);
+				return "opened with " + arg;
+			case "pause": Pause(true); return "paused";
+			case "resume": Pause(false); return "resumed";
+			case "prefs":
+				string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+				return File.Exists(file) ? File.ReadAllText(file) : "{}";
+			case "quit": Application.Quit(); return "quit";
+			default: return "unknown command " + cmd;
+		}
+	}
+}
