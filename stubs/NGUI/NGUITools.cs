@@ -77,11 +77,13 @@ public static class NGUIMath
 
 public class UIRoot : MonoBehaviour
 {
-	/// Units of the UI root's space per screen pixel. The UI camera shows one world unit per pixel, so this is
-	/// 1 over the root's scale (1 when go is under no UIRoot).
-	public static float GetPixelSizeAdjustment(GameObject go)
+	/// NGUI's pixel-perfect root: one unit of its space is one screen pixel for a camera of orthographicSize 1.
+	void Awake()
 	{
-		UIRoot root = go.GetComponentInParent<UIRoot>();
-		return root == null ? 1f : 1f / root.transform.lossyScale.y;
+		float scale = 2f / Screen.height;
+		transform.localScale = new Vector3(scale, scale, scale);
 	}
+
+	/// Units of the root's space per screen pixel.
+	public static float GetPixelSizeAdjustment(GameObject go) { return 1f; }
 }

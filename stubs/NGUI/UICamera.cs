@@ -32,13 +32,17 @@ public class UICamera : MonoBehaviour
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	/// The touch's screen point is the target's world position seen by the orthographic UI camera, one pixel
-	/// per world unit, the camera's position at the centre of the screen.
+	/// The touch's screen point is the target's world position seen by the orthographic UI camera, whose
+	/// position is the centre of the screen and whose orthographicSize is half the screen's height.
 	static void Touch(GameObject target)
 	{
 		hoveredObject = target;
+		Input.mousePosition = ScreenPoint(target.transform.position);
+	}
+	public static Vector3 ScreenPoint(Vector3 world)
+	{
 		Camera cam = mainCamera;
-		Vector3 p = target.transform.position - (cam == null ? Vector3.zero : cam.transform.position);
-		Input.mousePosition = new Vector3(p.x + Screen.width / 2f, p.y + Screen.height / 2f, 0f);
+		Vector3 p = (world - cam.transform.position) * (Screen.height / (2f * cam.orthographicSize));
+		return new Vector3(p.x + Screen.width / 2f, p.y + Screen.height / 2f, 0f);
 	}
 }

@@ -33,11 +33,13 @@ public static class Host
 			splash.AddComponent<AndroidSplashScreen>().tex = splash.GetComponent<GUITexture>();
 			return;
 		}
+		var root = new GameObject("UI Root", typeof(UIRoot));
 		var camera = new GameObject("Camera", typeof(Camera));
 		camera.tag = "MainCamera";
 		camera.GetComponent<Camera>().orthographic = true;
 		camera.AddComponent<UICamera>();
-		new GameObject("MainController", typeof(sbMainController));
+		camera.transform.SetParent(root.transform, false);
+		new GameObject("MainController", typeof(sbMainController)).transform.SetParent(root.transform, false);
 		new GameObject("SoundManager", typeof(AudioSource), typeof(sbSoundManager));
 	}
 
@@ -56,20 +58,27 @@ public static class Host
 		for (int n = (int)Math.Round(seconds / FrameTime); n > 0 && !quit; n--) Frame();
 	}
 
-	/// PATH is a "/" path from a root object, or the name of an active object.
+	/// PATH is a "/" path from a root object, or the name of an active object; NAME#N is the N-th (from 0) of the
+	/// objects of that name.
 	public static GameObject Find(string path)
 	{
-		string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
-		foreach (GameObject root in Engine.Roots)
-			if (root.name == parts[0] && root.activeInHierarchy)
-			{
-				Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-				if (t != null) return t.gameObject;
-			}
-		return Engine.AllObjects(false).FirstOrDefault(g => g.activeInHierarchy && g.name == path);
+		string[] parts = path.Trim('/').Split('/');
+		IEnumerable<Transform> level = parts.Length > 1 || path.StartsWith("/") ? Engine.Roots.Select(r => r.transform) : Engine.AllObjects(false).Select(g => g.transform);
+		Transform found = null;
+		foreach (string part in parts)
+		{
+			string name = part;
+			int index = 0, hash = part.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(part.Substring(hash + 1), out index)) name = part.Substring(0, hash);
+			found = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).Skip(index).FirstOrDefault();
+			if (found == null) return null;
+			level = found.Cast<Transform>();
+		}
+		return found.gameObject;
 	}
 
-	/// Press and release as a touch would, on the object's collider or, without one, the collider under its point.
+	/// Press and release as a touch would, at the object's point: on its own collider or, without one, on the
+	/// collider there (a widget's first, as NGUI sorts them).
 	public static string Click(string path)
 	{
 		GameObject go = Find(path);
@@ -77,12 +86,18 @@ public static class Host
 		Vector3 point = go.transform.position;
 		GameObject target = go;
 		if (!HasCollider(go))
-			target = Engine.AllObjects(false).Where(g => g.activeInHierarchy && HasCollider(g) && Contains(g, point)).LastOrDefault();
+			target = Engine.AllObjects(false).Where(g => g.activeInHierarchy && HasCollider(g) && Contains(g, point))
+				.OrderBy(g => g.GetComponent<UIWidget>() != null).LastOrDefault();
 		if (target == null) return "nothing to touch at " + path;
+		Vector3 screen = UICamera.ScreenPoint(point);
 		UICamera.Press(target, true);
+		Input.mousePosition = screen;
+		Engine.EndOfFrame();
 		Frame();
 		UICamera.Press(target, false);
 		UICamera.Click(target);
+		Input.mousePosition = screen;
+		Engine.EndOfFrame();
 		Frame();
 		return "clicked " + PathOf(target);
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the JSON parsers of the Prime31 plugins (Json) and MiniJSON, handing on to System.Text.Json.
 // Objects become Dictionary<string, object>, arrays List<object>, integers long, other numbers double.
 using System.Collections.Generic;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 public static class Json
@@ -22,9 +23,11 @@ public static class Json
 		}
 	}
 
+	static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
 	public static string Serialize(object value)
 	{
-		return JsonSerializer.Serialize(value);
+		return JsonSerializer.Serialize(value, options);
 	}
 
 	static object ToObject(JsonElement e)

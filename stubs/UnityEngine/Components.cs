@@ -133,7 +133,7 @@ namespace UnityEngine
 	}
 	#endregion
 
-	/// An orthographic camera where one screen pixel is one world unit, the screen's centre on the camera's position.
+	/// An orthographic camera: the screen's centre on its position, its height 2 * orthographicSize world units.
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
@@ -145,7 +145,8 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 p)
 		{
-			return new Ray(transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, 0), Vector3.forward);
+			float unitsPerPixel = 2f * orthographicSize / Screen.height;
+			return new Ray(transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, 0) * unitsPerPixel, Vector3.forward);
 		}
 	}
 

@@ -141,7 +141,13 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return Engine.FindAll(type, false).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindAll(typeof(T), false).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindAll(type, false).ToArray(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			Object[] found = Engine.FindAll(type, false).ToArray();
+			var typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
+		}
 		#endregion
 	}
 }

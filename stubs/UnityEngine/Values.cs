@@ -87,7 +87,14 @@ namespace UnityEngine
 			}
 			set { this = Euler(value); }
 		}
-		static float Deg(double r) { float d = (float)(r * Mathf.Rad2Deg); if (d < 0) d += 360f; return d >= 360f ? d - 360f : d; }
+		/// Degrees in [0, 360), with float noise around whole degrees rounded away (as the callers' integer tests expect).
+		static float Deg(double r)
+		{
+			double d = r * 180.0 / Math.PI;
+			if (Math.Abs(d - Math.Round(d)) < 1e-3) d = Math.Round(d);
+			if (d < 0) d += 360.0;
+			return (float)(d >= 360.0 ? d - 360.0 : d);
+		}
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }

@@ -31,7 +31,7 @@ public class ImageButton : MonoBehaviour
 	
 	protected virtual void OnClick()
 	{
-		if(!isDisabled)
+		if(!isDisabled && !string.IsNullOrEmpty(functionName))
 		{
 			SendMessageUpwards(functionName);
 		}
