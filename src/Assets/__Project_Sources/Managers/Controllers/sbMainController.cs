@@ -180,7 +180,7 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 		yield return null;
 			
 		// Launch first level
-		if(!sbGameData.Instance.HasSeenVideo(0))
+		if(hasImportedLevel != ImportedLevelOutcome.Created && !sbGameData.Instance.HasSeenVideo(0))
 		{
 			// Play intro video
 			Handheld.PlayFullScreenMovie("World0IntroFinalFX.mp4", Color.black, FullScreenMovieControlMode.Hidden, FullScreenMovieScalingMode.AspectFit);
@@ -326,7 +326,7 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 		{
 			isLoading = true;
 			 
-			if(sbGameData.Instance.currentWorldId == 0)
+			if(sbGameData.Instance.currentWorldId == 0 && !sbGameData.Instance.HasSeenVideo(0))
 				StartCoroutine(ShowVideo());
 			else
 				StartCoroutine(LoadScene(CreateLevel, null, true));
