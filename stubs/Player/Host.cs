@@ -58,12 +58,12 @@ public static class Host
 		for (int n = (int)Math.Round(seconds / FrameTime); n > 0 && !quit; n--) Frame();
 	}
 
-	/// PATH is a "/" path from a root object, or the name of an active object; NAME#N is the N-th (from 0) of the
-	/// objects of that name.
+	/// PATH is a "/" path from a root object, or a path from an active object of that name; NAME#N is the N-th
+	/// (from 0) of the objects of that name.
 	public static GameObject Find(string path)
 	{
 		string[] parts = path.Trim('/').Split('/');
-		IEnumerable<Transform> level = parts.Length > 1 || path.StartsWith("/") ? Engine.Roots.Select(r => r.transform) : Engine.AllObjects(false).Select(g => g.transform);
+		IEnumerable<Transform> level = path.StartsWith("/") ? Engine.Roots.Select(r => r.transform) : Engine.AllObjects(false).Select(g => g.transform);
 		Transform found = null;
 		foreach (string part in parts)
 		{
@@ -120,7 +120,7 @@ public static class Host
 		return "/" + p;
 	}
 
-	/// The active objects under a path, with the labels' texts and the buttons' handlers.
+	/// The active objects under a path, with the labels' texts, the animators' numbers and the buttons' handlers.
 	public static string Tree(string path)
 	{
 		var w = new StringWriter();
@@ -132,7 +132,13 @@ public static class Host
 	{
 		string line = new string(' ', depth * 2) + go.name;
 		UILabel label = go.GetComponent<UILabel>();
-		if (label != null && label.enabled) line += " \"" + (label.text ?? "").Replace("\n", "\\n") + "\"";
+		TextMesh mesh = go.GetComponent<TextMesh>();
+		string text = label != null && label.enabled ? label.text : mesh != null ? mesh.text : null;
+		if (text != null) line += " \"" + text.Replace("\n", "\\n") + "\"";
+		Animator animator = go.GetComponent<Animator>();
+		var parameters = animator == null ? null : (Dictionary<string, object>)typeof(Animator).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(animator);
+		if (parameters != null && parameters.Values.OfType<int>().Any())
+			line += " {" + string.Join(", ", parameters.Where(p => p.Value is int).Select(p => p.Key + "=" + p.Value)) + "}";
 		foreach (Component c in go.GetComponents<Component>())
 		{
 			FieldInfo f = c.GetType().GetField("functionName");

@@ -15,6 +15,14 @@ public class sbLevelBlitz : sbLevel
 	private int _level;
 	private float _powerUpMultiplier;
 
+	public override LevelType levelType
+	{
+		get
+		{
+			return LevelType.survival;
+		}
+	}
+
 	public int level
 	{
 		get
@@ -46,7 +54,7 @@ public class sbLevelBlitz : sbLevel
 	public void SetupBlitz()
 	{
 		_level = 0;
-		ammo = _startingAmmo;
+		maxAmmo = ammo = _startingAmmo;
 		_powerUpMultiplier = 1.0f;
 	}
 
@@ -63,9 +71,8 @@ public class sbLevelBlitz : sbLevel
 		
 		int levelDataIndex = availableWorldIDs[Random.Range((int)0, availableWorldIDs.Count)];
 	 
-		XmlDocument doc = new XmlDocument();
-		doc.LoadXml(sbTools.LoadTextAsset(_levelData[levelDataIndex ]));
-		XmlNode levelNode = doc.SelectSingleNode("/level");
+		LoadLevel(sbTools.LoadTextAsset(_levelData[levelDataIndex ]));
+		XmlNode levelNode = stageXml.SelectSingleNode("/level");
 
 		// Dynamic level building
 		int[] offsets = new int[]{1, 1, 1, 0};
@@ -183,6 +190,7 @@ public class sbLevelBlitz : sbLevel
 							newBubble.bubbleSize++;
 						}
 					}
+					sbBubbleColor.UpdateColor(newBubble);
 					newBubble.UpdateSprite("Init");
 					Destroy(cells[emptyIndex].gameObject);
 					cells[emptyIndex] = newBubble;
@@ -200,7 +208,6 @@ public class sbLevelBlitz : sbLevel
 			++emptyIndex;
 		}
 		isIdle = true;
-		numOfTargets = nbOfCreature1 + nbOfCreature2 + nbOfCreature3+ nbOfCreature4;
 	}
  
 	public override void OnBurst(int numOfDrops, sbCell cell)

@@ -13,6 +13,14 @@ public class sbProfileMenu : MonoBehaviour {
 	private float _statsBorderSize;
 	private Vector3 _statsTextPosition;
 	
+	void Start() {
+		sbAchievement.Init();
+		Refresh();
+		
+		// Set the selected object for native input
+		SingletonMonoBehaviour<sbMainController>.Instance.selectedObject = gameObject;
+	}
+	
 	public void Refresh() {
 		_screenHalfWidth = Screen.width * 1024f / Screen.height / 2f;
 		CreateStats();
@@ -126,5 +134,9 @@ public class sbProfileMenu : MonoBehaviour {
 		NGUITools.PlaySound(SingletonMonoBehaviour<sbSoundManager>.Instance.GetAudioClip("Select_Negative_voice"));
 		
 		SingletonMonoBehaviour<sbMainController>.Instance.LoadMenu("MenuMain",false);
+	}
+	
+	void OnBackPressed() {
+		OnBack();
 	}
 }

@@ -36,7 +36,7 @@ public class sbAchievement
 		achievements = new Dictionary<Type, sbAchievement>();
 		
 		XmlDocument xmlDoc = new XmlDocument();
-		xmlDoc.LoadXml(sbTools.LoadTextAsset("achievements"));
+		xmlDoc.LoadXml(sbTools.LoadTextAsset("Xml/achievements"));
 		XmlNode xmlNode = xmlDoc.SelectSingleNode("/achievements");
 		
 		foreach (XmlNode xml in xmlNode)

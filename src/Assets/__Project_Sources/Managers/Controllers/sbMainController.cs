@@ -106,6 +106,11 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 		// initialize game share functionality
 		sbGadget.Init();
 		
+		// Preload the blitz boards of every world
+		XmlDocument blitzXml = new XmlDocument();
+		blitzXml.LoadXml(sbTools.LoadTextAsset("Xml/blitz"));
+		sbLevelBlitz.Preload(blitzXml.SelectSingleNode("/blitz"));
+		
 		while(Time.time - time < 1.0f)
 			yield return null;
 	
@@ -411,6 +416,21 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 	
 	void CreateBlitz(string levelName)
 	{
+		// Create scene
+		_currentObject = NGUITools.AddChild(gameObject);
+		_currentObject.name = "Game";
+		
+		// Create Color Manager
+		NGUITools.AddChild(_currentObject, Resources.Load("Game/HUD") as GameObject);
+		NGUITools.AddChild(_currentObject, Resources.Load("Game/ColorManager") as GameObject);
+		sbLevelBlitz blitz = NGUITools.AddChild(_currentObject, Resources.Load("Game/LevelBlitz") as GameObject).GetComponent<sbLevelBlitz>();
+		blitz.SetupBlitz();
+		blitz.LoadBlitzLevel();
+		
+		SingletonMonoBehaviour<sbSoundManager>.Instance.PlayMusic("world" + sbGameData.Instance.currentWorldId, true);
+		
+		// Starting score should be 0
+		sbDrop.Init();
 	}
 			
 	public void LoadLevelEditor()
