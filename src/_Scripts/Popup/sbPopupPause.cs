@@ -37,7 +37,7 @@ public class sbPopupPause : sbPopup
 			}else {
 				bonusGoal.text += Localization.instance.Get(secondGoalKey);
 			}
-		}else if(sbLevelSurvival.Instance is sbLevelBoss) {
+		}else if(sbLevel.Instance is sbLevelBoss) {
 			mainGoal.text += Localization.instance.Get("adventure_goal_boss");
 			bonusGoal.text += string.Format(Localization.instance.Get("adventure_secondGoalBoss"), sbLevelBoss.Instance.bossMonsterEatLimit);
 		}else if(sbLevel.Instance is sbLevelSurvival) {
