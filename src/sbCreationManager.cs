@@ -288,7 +288,7 @@ public class sbCreationManager : SingletonMonoBehaviour<sbCreationManager>
             case sbCell.Type.element:
                 sbElement tmp = sbElement.Clone(clickedCell) as sbElement;
                 tmp.elementType = this.GetSelectedElementType();
-                tmp.elementState = this.selectedParameter - 1;
+                tmp.elementState = this.selectedParameter - (tmp.elementType == sbElement.ElementType.elementBlinkingWall ? 0 : 1);
                 cloned = sbElement.Clone(tmp);
                 GameObject.Destroy(tmp.gameObject);
                 break;
@@ -427,6 +427,7 @@ public class sbCreationManager : SingletonMonoBehaviour<sbCreationManager>
     public bool IsDirty
     {
         get { return isDirty; }
+        set { isDirty = value; }
     }
 
     private System.Type GetEnumTypeOfItemSelection()

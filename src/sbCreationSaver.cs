@@ -17,6 +17,7 @@ public class sbCreationSaver : MonoBehaviour
         {
             this.ResetGoals();
             this.SaveLevel(saveScreenshot);
+            sbCreationManager.Instance.IsDirty = false;
         }
     }
 

@@ -8,8 +8,11 @@ public class UIScrollView : MonoBehaviour
 	/// Moves the contents by this offset.
 	public void MoveRelative(Vector3 relative) { transform.localPosition += relative; }
 
+	/// Called when a touch on the contents is released.
+	public System.Action onDragFinished;
+
 	/// A touch going down or up on the contents. The player only taps, and a tap without a drag moves nothing.
-	public void Press(bool pressed) { }
+	public void Press(bool pressed) { if (!pressed && onDragFinished != null) onDragFinished(); }
 
 	/// A touch dragging the contents; the player has no drags, so there is no drag delta to follow.
 	public void Drag() { }

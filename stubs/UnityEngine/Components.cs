@@ -52,6 +52,8 @@ namespace UnityEngine
 		public int GetInteger(string name) { return Get<int>(name); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { return Get<float>(name); }
+		/// The popups' opening clips (Animation/Popup*, no clips here, so they end at once) end with the event OnOpen.
+		void Start() { if (runtimeAnimatorController != null && runtimeAnimatorController.name.StartsWith("Popup")) SendMessage("OnOpen", SendMessageOptions.DontRequireReceiver); }
 	}
 
 	public class AudioSource : Behaviour

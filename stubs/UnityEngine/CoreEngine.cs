@@ -100,7 +100,7 @@ namespace UnityEngine
 					if (m.Name != name || m.IsGenericMethod) continue;
 					ParameterInfo[] ps = m.GetParameters();
 					if (ps.Length == 0 && found == null) found = m;
-					else if (ps.Length == 1 && (value == null || ps[0].ParameterType.IsInstanceOfType(value))) { found = m; break; }
+					else if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(value)) { found = m; break; }	// as Unity, no value calls no method that needs one
 				}
 			methods[key] = found;
 			return found;

@@ -198,6 +198,7 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (destroyed) return;
+			if (activeInScene) { activeSelf = false; RefreshActive(); }	// OnDisable through the whole hierarchy before any part goes
 			foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
 			bool wasActive = activeInScene;
 			activeInScene = false;

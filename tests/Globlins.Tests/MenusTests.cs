@@ -103,4 +103,52 @@ public class MenusTests : GameTest
 		Run("key Escape", "wait 2");
 		Assert.NotNull(Host.Find("MenuCN(Clone)"));
 	}
+
+	/// Taps the biggest creature and waits for its drops to land; tops the tank up first when asked.
+	void Turn(sbLevelBlitz blitz, bool topUp)
+	{
+		if (topUp) blitz.ammo = blitz.maxAmmo;
+		sbBubble pick = blitz.cells.OfType<sbBubble>().Where(b => b.bubbleSize > 0).OrderBy(b => -b.bubbleSize).First();
+		Run("click " + Host.PathOf(pick.gameObject));
+		do Run("wait 0.5"); while (sbDrop.activeDrops.Count > 0);
+	}
+
+	[Fact]
+	public void BlitzDealsRandomBoardsWithTheGadgetsScoresANewBoardPerClearedOneAndEndsWithoutDrops()
+	{
+		StartReturningPlayer();
+		sbGadget.gadgets[sbGadget.Type.creatureUpgrade].SetState(sbGadget.State.enabled);
+		sbGadget.gadgets[sbGadget.Type.extraDrops].SetState(sbGadget.State.enabled);
+		Run("click " + Main + "ButtonBlitz", "wait 4");
+		sbLevelBlitz blitz = (sbLevelBlitz)sbLevel.Instance;
+		sbBubble[] creatures = blitz.cells.OfType<sbBubble>().ToArray();
+		Assert.Equal(28, creatures.Length);
+		Assert.Equal(28, blitz.numOfTargets);
+		sbBubble twin = creatures.Single(b => b.bubbleType == sbBubble.BubbleType.bubbleDouble);
+		Assert.Equal(sbBubbleColor.Instance.partColors[0].doubleColor, twin.bubbleParts.parts[0].color);
+		Assert.Equal(10, blitz.ammo);
+
+		// A player with drops to spare clears the first board: +1000, one drop and the gadget's two, a new board
+		while (blitz.numOfTargets > 0) Turn(blitz, true);
+		int ammo = blitz.ammo, score = blitz.score;
+		Run("wait 1.5");
+		Assert.Equal(1, blitz.level);
+		Assert.Equal(score + 1000, blitz.score);
+		Assert.Equal(ammo + 3, blitz.ammo);
+		Assert.Equal(28, blitz.numOfTargets);
+		Assert.Equal(28, blitz.maxNumOfTargets);
+		Assert.Contains(score + 1000 + "", Run("wait 1", "tree HUD-Score(Clone)").Replace(",", ""));
+
+		// The second board is played until the drops run out: then taps do nothing
+		while (blitz.ammo > 0 && blitz.numOfTargets > 0) Turn(blitz, false);
+		if (blitz.ammo == 0 && blitz.numOfTargets > 0)
+		{
+			int left = blitz.numOfTargets;
+			Turn(blitz, false);
+			Assert.Equal(left, blitz.numOfTargets);
+		}
+		Run("click ButtonPause", "wait 1", "click ButtonQuit", "click ButtonQuit", "wait 3");
+		Assert.NotNull(Host.Find("MenuMain(Clone)"));
+		Assert.DoesNotContain("Exception", Log);
+	}
 }

@@ -87,7 +87,7 @@ public class sbEpisodeSelectionMenu : MonoBehaviour
 				worldButton.animator.SetInteger("state",1);
 				StartCoroutine("OnCompleteWorld");
 			}
-			else if (_worldCompleted+1 == i)
+			else if (_worldCompleted >= 0 && _worldCompleted+1 == i)
 			{
 				worldButton.animator.SetInteger("state",0);
 			}

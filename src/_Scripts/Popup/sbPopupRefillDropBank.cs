@@ -65,6 +65,7 @@ public class sbPopupRefillDropBank : sbPopup
 				popupLevelStart.gameObject.SetActive(true);
 			}
 			
+			sbMainController.Instance.selectedObject = _prevReceiver;
 			Destroy(this.gameObject);
 		}
 	}

@@ -56,7 +56,7 @@ public class sbPopupSurvivalProgression : sbPopup
 					_nodes[i].transform.FindChild("Done").gameObject.SetActive(true);
 					_nodes[i].GetComponent<Animator>().SetTrigger("Appear");
 				}else if(level.levelType == sbLevel.LevelType.boss) {
-					_nodes[i].transform.FindChild("Done").gameObject.SetActive(true);
+					_nodes[i].transform.FindChild("Done_Boss").gameObject.SetActive(true);
 					_nodes[i].GetComponent<Animator>().SetTrigger("Appear_Boss");
 				}
 			}

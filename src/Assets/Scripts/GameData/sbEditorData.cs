@@ -211,14 +211,18 @@ public class sbEditorData
 		return int.Parse(GetCurrentXmlNode().Attributes.GetNamedItem("bonusValue").Value);
 	}
 	
-	/// Keep the goals of the current map (in storage if any, else saved)
+	/// Keep the goals of the current map: with its unsaved changes if any or if edited, else saved
 	public void StoreCurrentLevelGoals(int bestScore, int ammo, int maxAmmo)
 	{
-		XmlElement info = (XmlElement)GetCurrentXmlNode();
+		XmlDocument map = (XmlDocument)GetCurrentXmlNode().OwnerDocument.CloneNode(true);
+		XmlElement info = (XmlElement)map.SelectSingleNode("/level/info");
 		info.SetAttribute("bonusValue", bestScore.ToString());
 		info.SetAttribute("ammo", ammo.ToString());
 		info.SetAttribute("maxAmmo", maxAmmo.ToString());
-		info.OwnerDocument.Save(currentMapInStorage ? DataFile(storedMapFile) : MapFile(currentLevelId, ".xml"));
+		currentMapInStorage |= sbLevel.Instance is sbLevelEditor;
+		if(!currentMapInStorage)
+			_maps[GetCurrenMapIndex()] = map;
+		map.Save(currentMapInStorage ? DataFile(storedMapFile) : MapFile(currentLevelId, ".xml"));
 	}
 	
 	/// Save the map and screenshot in storage as the current map's

@@ -77,7 +77,7 @@ public class sbLevelPuzzle : sbLevel {
 	public override void OnLevelComplete() {
 		if(sbMainController.Instance.isLoading) return;
 		
-		sbTracking.SendLevelWinEvent();
+		levelStatus = LevelStatus.completed;
 		
 		isIdle = false;
 		
@@ -85,4 +85,10 @@ public class sbLevelPuzzle : sbLevel {
 		
 		sbHUDController.Instance.OnComplete(numOfStars);		
 	}	
+	
+	protected override void HandleZoomOut() {
+		sbHudGlobliciousTextAnimator globlicious = sbHUDController.Instance.GetComponent<sbHudGlobliciousTextAnimator>();
+		globlicious.SetTextColor(currentLevelBubbleColor);
+		globlicious.StartAnimation();
+	}
 }

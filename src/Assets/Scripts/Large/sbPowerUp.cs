@@ -64,7 +64,7 @@ public class sbPowerUp {
 		frame.color = isEnabled ? sbPowerUpManager.Instance.enabledColor : sbPowerUpManager.Instance.disabledColor;
 		if (icon != null) icon.color = isEnabled ? sbPowerUpManager.Instance.enabledColor : sbPowerUpManager.Instance.disabledColor;
 
-		priceLabel.gameObject.SetActive(isEnabled);
+		priceLabel.gameObject.SetActive(isEnabled && !isFree);
 	}
 	
 	public virtual void SetSelected(bool isSelected) {
@@ -82,7 +82,7 @@ public class sbPowerUp {
 	}
 	
 	public bool CanBuy(){
-		if(priceLabel.gameObject.activeSelf == false) {
+		if(isFree) {
 			return true;
 		}
 		if(sbGameData.Instance.userCoins >= cost) {
@@ -96,7 +96,7 @@ public class sbPowerUp {
 	}
 	
 	public void Buy(){
-		if(priceLabel.gameObject.activeSelf) {
+		if(!isFree) {
 			sbGameData.Instance.UpdateCoins(-cost);
 			sbTracking.SendPowerUpBuyEvent(type.ToString());
 		}

@@ -140,6 +140,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 			else {
 				sbLevel.Instance.isCellClickedAllowed = false;
 				NGUITools.PlaySound(sbSoundManager.Instance.GetAudioClip("Select_Negative_voice"));
+				return;
 			}
 		}
 		else if(sbPowerUp.extraDrop.isSelected) {
@@ -204,7 +205,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 		sbLevel.Instance.score = _previousScore;
 		sbLevel.Instance.ammo = _previousAmmo;
 		sbHUDTank.Instance.UpdateAmmo(0.5f);
-		sbLevel.Instance.currentTurnBurstAmount--;
+		sbLevel.Instance.currentTurnBurstAmount = 0;
 		
 		foreach(sbCell cell in sbLevel.Instance.cells) {
 			if(cell.type == sbCell.Type.bubble) {

@@ -27,6 +27,7 @@ public class sbLevelSelectionMenu : MonoBehaviour {
 		
 			// Change the scroll view depending on what world we are in
 		dragPanelContents.scrollView = _world.GetComponent<UIScrollView>();
+		dragPanelContents.scrollView.onDragFinished = OnDragFinished;
 		
 			// Reset the position of the contents of the map to what the user has previously chosen
 		dragPanelContents.scrollView.MoveRelative(new Vector3(sbGameData.Instance.GetLevelSelectionOffset(sbGameData.Instance.currentWorldId),0f));

@@ -63,8 +63,8 @@ public class sbBubbleEditor : sbBubble
         int bubbleTypeNum = (int)bubbleType;
         int bubbleSizeNum = bubbleSize - 1;
 
-        sbBubbleEditor.bubble.transform.Find("bubble_bodyIn").GetComponent<SpriteRenderer>().sprite = SingletonMonoBehaviour<sbCreationManager>.Instance.bubbleIcons[bubbleTypeNum * 4 + bubbleSizeNum];
-        sbBubbleEditor.bubble.transform.Find("bubble_number").GetComponent<SpriteRenderer>().sprite = SingletonMonoBehaviour<sbCreationManager>.Instance.numberIcons[bubbleSizeNum];
+        bubbleParts.transform.Find("bubble_bodyIn").GetComponent<SpriteRenderer>().sprite = SingletonMonoBehaviour<sbCreationManager>.Instance.bubbleIcons[bubbleTypeNum * 4 + bubbleSizeNum];
+        bubbleParts.transform.Find("bubble_number").GetComponent<SpriteRenderer>().sprite = SingletonMonoBehaviour<sbCreationManager>.Instance.numberIcons[bubbleSizeNum];
 
         sbBubbleColor.UpdateColor(this);
     }

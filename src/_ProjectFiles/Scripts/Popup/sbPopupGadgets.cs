@@ -121,8 +121,8 @@ public class sbPopupGadgets : sbPopup
 			}
 			else
 			{
-				SingletonMonoBehaviour<sbMainController>.Instance.OpenStorePopup(null);
 				this.SendMessageUpwards("OnClose");
+				SingletonMonoBehaviour<sbMainController>.Instance.OpenStorePopup(null);
 			}
 		}
 		else if(_currentGadgetData.state == sbGadget.State.enabled)

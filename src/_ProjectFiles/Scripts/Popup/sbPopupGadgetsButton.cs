@@ -99,8 +99,8 @@ public class sbPopupGadgetsButton : MonoBehaviour
 			}
 			else
 			{
-				SingletonMonoBehaviour<sbMainController>.Instance.OpenStorePopup(null);
 				this.SendMessageUpwards("OnClose");
+				SingletonMonoBehaviour<sbMainController>.Instance.OpenStorePopup(null);
 			}
 
 		}

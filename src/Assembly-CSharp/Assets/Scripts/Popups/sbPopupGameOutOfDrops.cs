@@ -102,7 +102,7 @@ public class sbPopupGameOutOfDrops : sbPopup
     {
          return ((sbLevel.Instance.levelType == sbLevel.LevelType.boss && sbLevelBoss.Instance.LevelCanShowLastChanceExtraDrop())
                  ||sbLevel.Instance.levelType == sbLevel.LevelType.survival && sbLevelSurvival.Instance.LevelCanShowLastChanceExtraDrop())
-                 && sbGameData.Instance.worldInfo.Length >= 1 && sbGameData.Instance.worldInfo[1].levelsCompleted >= 5;
+                 && sbGameData.Instance.worldInfo.Length > 1 && sbGameData.Instance.worldInfo[1].levelsCompleted >= 5;
             // Note only check for world 1 levels completed, world 0 are just training levels!
     }
 
@@ -244,7 +244,7 @@ public class sbPopupGameOutOfDrops : sbPopup
         _continueTimer = _initialResetTimerValue;
         continueText.text = _continueText + "  " + _continueTimer.ToString();       
 
-        if(sbGameData.Instance.isFreeVersion)
+        if(_continuePrice == 0)
         {
                 IAPWarningLabel.text = Localization.instance.Get("iap_warning_continue");
                 buttonContinue.SetActive(StoreManager.areProductsLoaded);

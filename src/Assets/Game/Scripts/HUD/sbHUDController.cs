@@ -186,13 +186,13 @@ public class sbHUDController : SingletonMonoBehaviour<sbHUDController>
 		Time.timeScale = 1.0f;
 		sbGameData.Instance.SaveStats();
 		
-		if (sbGameData.Instance.currentWorldId == 0) 
+		if (sbLevel.Instance is sbLevelBlitz) 
 		{
-			sbMainController.Instance.LoadMenu("MenuWorldSelection", true); 
-		}
-		else if (sbLevel.Instance is sbLevelBlitz) 
-		{ 
 			sbMainController.Instance.LoadMenu("MenuMain", true); 
+		}
+		else if (sbGameData.Instance.currentWorldId == 0) 
+		{ 
+			sbMainController.Instance.LoadMenu("MenuWorldSelection", true); 
 		}
 		else if (sbGameData.Instance.worldCompleted != -1) 
 		{ 
@@ -217,10 +217,14 @@ public class sbHUDController : SingletonMonoBehaviour<sbHUDController>
 	{
 		if (pausePopup.activeSelf)
 		{
-			OnResume();
+			OnPauseButtonPressed();
 		}
 
 		int deltaTokens = sbGameData.Instance.UpdateLevelTokens(tokens);
+		if (deltaTokens == tokens)
+		{
+			sbGameData.Instance.lastLevelCompleted = int.Parse(sbGameData.Instance.currentLevelName);
+		}
 		endPopup = NGUITools.AddChild(gameObject, Resources.Load<GameObject>("Popups/PopupGame"));
 		endPopup.GetComponent<sbPopupGameEnd>().Setup(sbPopupGameEnd.Type.complete, deltaTokens);
 
@@ -243,7 +247,7 @@ public class sbHUDController : SingletonMonoBehaviour<sbHUDController>
 	{
 		if (pausePopup.activeSelf)
 		{
-			OnResume();
+			OnPauseButtonPressed();
 		}
 		endPopup = NGUITools.AddChild(gameObject, Resources.Load<GameObject>("Popups/PopupGameOutOfDrops"));
 	}
@@ -252,7 +256,7 @@ public class sbHUDController : SingletonMonoBehaviour<sbHUDController>
 	{
 		if (pausePopup.activeSelf)
 		{
-			OnResume();
+			OnPauseButtonPressed();
 		}
 		endPopup = NGUITools.AddChild(gameObject, Resources.Load<GameObject>("Popups/PopupGameBossFailed"));
 	}

@@ -50,12 +50,10 @@ public class sbPopupEditorGameEnd : sbPopup {
 		if (sbEditorData.Instance.GetCurrentMapScore() > 0) {
 			mainGoal.text = string.Format(Localization.instance.Get("editor_tank_size"), sbEditorData.Instance.GetCurrentMapTankAmmo());
 			bonusGoal.text = string.Format(Localization.instance.Get("editor_best_score"), sbEditorData.Instance.GetCurrentMapScore());
-			NGUITools.PlaySound(SingletonMonoBehaviour<sbSoundManager>.Instance.GetAudioClip("Win"));
 		}
 		else {
 			mainGoal.text = Localization.instance.Get("editor_incomplete_message");
 			bonusGoal.text = Localization.instance.Get("editor_win_to_complete");
-			NGUITools.PlaySound(SingletonMonoBehaviour<sbSoundManager>.Instance.GetAudioClip("Lose"));
 		}
 	}
 

@@ -12,8 +12,7 @@ public class sbPopupEditorMenu : sbPopup {
 	public GameObject buttonSaveYes;
 	public GameObject buttonSaveNo;
 	
-	protected override void Start() {
-		base.Start();
+	void OnEnable() {
 		int currentMapIndex = sbEditorData.Instance.currentLevelId;
 		levelName.text = string.Format(Localization.instance.Get("editor_level_name_prefix"), currentMapIndex.ToString("D2"));
 		if (sbEditorData.Instance.GetCurrentMapScore() > 0 && !SingletonMonoBehaviour<sbCreationManager>.Instance.IsDirty) {

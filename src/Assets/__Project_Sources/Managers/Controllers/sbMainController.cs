@@ -289,7 +289,7 @@ public class sbMainController : SingletonMonoBehaviour<sbMainController>
 					coins = sbGameData.coinPacks[i];
 					sbGameData.Instance.UpdateCoins(coins);
 					
-					sbTracking.SendStorePackBuyEvent(productId, coins.ToString());
+					sbTracking.SendStorePackBuyEvent(productId, StoreManager.products[productId].price);
 				}
 			}
 		}

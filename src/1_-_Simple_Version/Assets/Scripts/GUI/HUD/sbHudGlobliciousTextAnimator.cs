@@ -45,7 +45,6 @@ public class sbHudGlobliciousTextAnimator : MonoBehaviour
 			textLabel.text = globliciousText[i].ToString();
 			Vector3 offsetPosition = new Vector3(textLabel.transform.localPosition.x + (_characterSpacing* i) + _textOffSetX, textLabel.transform.localPosition.y + _textOffSetY);
 			textLabel.transform.localPosition = offsetPosition;
-			textLabel.color = SingletonMonoBehaviour<sbLevel>.Instance.currentLevelBubbleColor;
 			globliciousTextList.Add( textObject );
 		}
 
