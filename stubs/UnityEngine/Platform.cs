@@ -76,7 +76,8 @@ namespace UnityEngine
 			}
 		}
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		/// Reachable; only tests set it, to play a device without a connection.
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isPlaying { get { return true; } }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { if (onQuit != null) onQuit(); }

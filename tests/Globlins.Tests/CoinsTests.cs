@@ -8,12 +8,6 @@ public class CoinsTests : GameTest
 {
 	sbGameData Data { get { return sbGameData.Instance; } }
 
-	public CoinsTests()
-	{
-		// The controllers of earlier tests stay subscribed to this static event (one game per process in Unity)
-		typeof(StoreManager).GetField("purchaseSuccessfulEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-	}
-
 	int Count(string tree, string name) { return tree.Split('\n').Count(l => l.Trim().StartsWith(name)); }
 
 	/// Only a test may make the store approve a purchase
@@ -89,11 +83,12 @@ public class CoinsTests : GameTest
 	public void TheIntroWithTooFewDropsOffersTheRefillAndComesBackOnCloseThenALevelDrainsTheBank()
 	{
 		StartReturningPlayer();
-		Data.UpdateDropBank(3 - sbGameData.maxDropsInBank, false);
-		Data.currentWorldId = 1;
+		Data.currentWorldId = 0;
 		Data.currentLevelId = 0;
-		NGUITools.AddChild(sbMainController.Instance.gameObject, Resources.Load<GameObject>("Popups/PopupGameIntro"));	// as a level button does
-		Run("wait 1", "click PopupGameIntro(Clone)/Buttons/ButtonPlay", "wait 1");
+		Data.UpdateLevelTokens(1);	// world 1 open
+		Data.UpdateDropBank(3 - sbGameData.maxDropsInBank, false);
+		Run("click ButtonPlay", "wait 3", "click World1", "wait 4", "click Level1/LevelButton(Clone)", "wait 2");
+		Run("click PopupGameIntro(Clone)/Buttons/ButtonPlay", "wait 1");
 		Assert.False(sbMainController.Instance.transform.Find("PopupGameIntro(Clone)").gameObject.activeSelf);
 		Assert.Contains("Drop Bank", Run("tree PopupRefillDropBank(Clone)"));
 		Run("click ButtonHome", "wait 1");

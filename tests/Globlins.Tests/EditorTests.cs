@@ -142,6 +142,7 @@ public class EditorTests : GameTest
 		Run("click ButtonPause", "wait 1");
 		Assert.Contains("BonusGoal \"Best score: ", Run("tree PopupEditorMenu(Clone)"));
 		Run("click PopupEditorMenu(Clone)/Buttons/ButtonBack", "wait 1");
+		Pick("Bubble", 1, 1);
 		Put("02x04");
 		Run("click ButtonPause", "wait 1");
 		Assert.Contains("BonusGoal \"Win it to complete it!\"", Run("tree PopupEditorMenu(Clone)"));

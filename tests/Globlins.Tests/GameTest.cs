@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,10 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		// One game per process in Unity: drop the static event subscriptions of the games of earlier tests
+		foreach (Type type in typeof(sbMainController).Assembly.GetTypes())
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !type.ContainsGenericParameters) f.SetValue(null, null);
 		Environment.SetEnvironmentVariable("GLOBLINS_DATA", data);
 		Console.SetOut(output);
 		Engine.ClearScene(true);

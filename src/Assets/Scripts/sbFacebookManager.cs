@@ -84,8 +84,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 			if(FacebookLoginButton != null && FacebookCombo.isSessionValid())
 			{
 				FacebookLoginButton.RefreshButtonVisual (FacebookCombo.isSessionValid ());
-				FacebookLoginButton.RefreshLoadingCircle ();
-				Facebook.instance.graphRequest("me?fields=id",HTTPVerb.GET, CompletionHandlerForUserId);
+				FacebookLoginButton.RemoveLoadingCircle ();
 			}
 			return;
 		}
@@ -565,12 +564,12 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 				tempFriendData = tempFriendData + ",";
 			}
 			tempFriendData = tempFriendData + "{\"id\": \"" + bufferClientFriendListThatAreLoggedIn [i].id +
-				"\", \"name\": \"" + bufferClientFriendListThatAreLoggedIn [i].name +
+				"\", \"name\": \"" + bufferClientFriendListThatAreLoggedIn [i].name.Replace ("\\", "\\\\").Replace ("\"", "\\\"") +
 					"\", \"profilePicURL\": \"" + bufferClientFriendListThatAreLoggedIn [i].profilePicURL +
 					"\", \"timesHelped\": \"" + bufferClientFriendListThatAreLoggedIn [i].timesHelped +
 					"\", \"timesAsHelper\": \"" + bufferClientFriendListThatAreLoggedIn [i].timesAsHelper +
-					"\", \"timeOfHelp\": \"" + bufferClientFriendListThatAreLoggedIn [i].timeOfHelp +
-					"\", \"lastInviteTime\": \"" + bufferClientFriendListThatAreLoggedIn [i].lastInviteTime +"\"}"; 
+					"\", \"timeOfHelp\": \"" + bufferClientFriendListThatAreLoggedIn [i].timeOfHelp.ToString ("o") +
+					"\", \"lastInviteTime\": \"" + bufferClientFriendListThatAreLoggedIn [i].lastInviteTime.ToString ("o") +"\"}"; 
 		}
 		tempFriendData = tempFriendData + "]}";
 
@@ -686,6 +685,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 		// first look in the returned dictionary for the "friends" key and verify it is an array type thing
 		if (dict.TryGetValue ("friends", out outFriends)) {
 			friendList = (List<System.Object>)((Dictionary<string,object>)outFriends)["data"];
+			clientFriendList.Clear ();
 			
 			if (friendList.Count > 0) {
 				for (int i = 0; i < friendList.Count; i++) {

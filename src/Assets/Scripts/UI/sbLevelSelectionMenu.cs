@@ -123,7 +123,7 @@ public class sbLevelSelectionMenu : MonoBehaviour {
 				if(cheapestItemCost > gadget.Value.cost)
 					cheapestItemCost = gadget.Value.cost;
 			}
-			if( cheapestItemCost > 0 && sbGameData.Instance.userCoins > cheapestItemCost ) {
+			if( cheapestItemCost > 0 && sbGameData.Instance.userCoins >= cheapestItemCost ) {
 				GameObject menuTutorialGadgetObj = NGUITools.AddChild(gameObject, Resources.Load<GameObject>("Game/TutorialGadget"));
 				
 				// Get all the elements needed

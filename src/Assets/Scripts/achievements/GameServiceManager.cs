@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// The game services (sign-in, achievements), over Google Play game services
@@ -22,10 +23,16 @@ public static class GameServiceManager
 		PlayGameServices.showAchievements();
 	}
 	
-	/// Adds steps to an achievement: kept by the game, and sent to the service
+	/// The profile's achievements (sbAchievement.Type) that a service achievement also advances
+	static readonly Dictionary<string, string> profileAchievements = new Dictionary<string, string> { { "killMonsters", "monsterElimination" } };
+	
+	/// Adds steps to an achievement: kept by the game (with its profile achievement), and sent to the service
 	public static void UpdateAchievement(string achievementId, int steps)
 	{
 		Achievement.Increment(achievementId, steps);
+		string profileId;
+		if(profileAchievements.TryGetValue(achievementId, out profileId))
+			Achievement.Increment(profileId, steps);
 		PlayGameServices.incrementAchievement(achievementId, steps);
 	}
 	

@@ -56,7 +56,7 @@ public class sbTutorialOneDrop : sbTutorial
             SetHandOnCell(21);
             SingletonMonoBehaviour<sbLevel>.Instance.isCellClickedAllowed = false;
         }
-        else if (_state == 6)
+        else if (_state == 8)
         {
             SingletonMonoBehaviour<sbLevel>.Instance.isCellClickedAllowed = true;
             HideAll();

@@ -124,7 +124,7 @@ public class sbPopupEditorGameEnd : sbPopup {
     private void UpdateSharingProcess()
     {
         loadingStatus.text = Localization.instance.Get(sbFBServerManager.Instance.GetCurrentProcessStep().ToString());
-		if (sbFBServerManager.Instance.GetCurrentProcessStep() == sbFBServerManager.ProcessStep.NONE)
+		if (sbFBServerManager.Instance.GetCurrentProcessStep() == sbFBServerManager.ProcessStep.Done)
             HideShareLoading();
     }
 
