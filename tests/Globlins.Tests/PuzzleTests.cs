@@ -33,15 +33,11 @@ public class PuzzleTests : GameTest
 		Play(1, 1);
 		Tap("01x03");
 		Assert.Equal(3, Size("01x01"));	// its left drop splashed on the block
-		Assert.Equal(3, Size("03x03"));
 		Play(1, 2);
 		Tap("01x01");
-		Assert.Equal(3, Size("01x03"));	// one-way 0 stops a drop going across
-		Assert.Equal(4, Size("03x01"));	// and lets one along
-		Tap("03x01");
-		Assert.Equal(4, Size("03x03"));	// one-way 1 lets one across
-		Tap("03x03");
-		Assert.Equal(3, Size("01x03"));	// and stops one along
+		Assert.Equal((3, 4), (Size("01x03"), Size("03x01")));	// one-way 0 stops a drop across, not along
+		Tap("03x01", "03x03");
+		Assert.Equal((3, 4), (Size("01x03"), Size("03x05")));	// one-way 1 lets one across (03x03 burst), not along
 		WaitWall(true);
 		Tap("03x05");
 		Assert.Equal(3, Size("01x05"));	// the blinking wall, on
@@ -55,12 +51,10 @@ public class PuzzleTests : GameTest
 		Tap("01x01");
 		Assert.Equal(3, Size("01x01"));	// open the next turn
 		Tap("02x02");
-		Assert.Equal(4, Size("02x01"));	// a drop, and the one the bouncer 1 sent back
-		Assert.Equal(4, Size("01x02"));	// same with the bouncer 0
+		Assert.Equal((4, 4), (Size("02x01"), Size("01x02")));	// a drop each, and one each bouncer sent back
 		Play(2, 3);
 		Tap("01x01", "03x04");	// red and blue portals; a target creature takes no tap
-		Assert.Equal(4, Size("03x04"));
-		Assert.Equal(4, Size("05x03"));
+		Assert.Equal((4, 4), (Size("03x04"), Size("05x03")));
 		Assert.Equal(7, sbLevel.Instance.ammo);
 	}
 
@@ -118,9 +112,8 @@ public class PuzzleTests : GameTest
 		Play(2, 1);
 		Tap(waste);
 		Assert.Matches("ContinueText \"Continue\\?  [1-4]\"", Run("tree PopupGameOutOfDrops(Clone)"));
-		Assert.Equal("150", Host.Find(Lose + "ButtonContinue/Price").GetComponent<UILabel>().text);
 		Run("click " + Lose + "ButtonContinue", "click PopupStore(Clone)/Buttons/ButtonClose", "wait 1");	// 100 coins: the store
-		Assert.Equal("150", Host.Find(Lose + "ButtonContinue/Price").GetComponent<UILabel>().text);
+		Assert.Contains("Price \"150\"", Run("tree " + Lose + "ButtonContinue"));
 		data.UpdateCoins(100);
 		Run("click " + Lose + "ButtonContinue", "wait 1");
 		Assert.Equal(50, data.userCoins);

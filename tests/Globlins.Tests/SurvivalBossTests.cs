@@ -23,7 +23,7 @@ public class SurvivalBossTests : GameTest
 
 	static int Coins { get { return sbGameData.Instance.userCoins; } }
 
-	/// Survival stage 1 of World1/World2 level files: the variation's lone creature of size 3 above the row
+	/// World1/Survival03a: the variation's creature of size 3 above the row of five
 	static string Small(sbLevelSurvival level) { return level.variationId == "A" ? "01x02" : "01x04"; }
 
 	[Fact]
