@@ -238,6 +238,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
+		static int seedValue;
+		public static int seed { get { return seedValue; } set { seedValue = value; rng = new System.Random(value); } }
 		/// Integers: max exclusive (min when the range is empty); floats: both ends inclusive.
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }

@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GLOBLINS_DATA", data);
 		Console.SetOut(output);
 		Engine.ClearScene(true);
+		UnityEngine.Random.seed = 1;
 	}
 
 	/// Everything printed so far: the game's log, alerts, URLs, and the commands' answers.

@@ -13,7 +13,6 @@ public class PuzzleTests : GameTest
 	/// Starts world W's level N as the intro popup's Play does; a fixed random sequence makes no creature a gift.
 	void Play(int world, int level)
 	{
-		typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
 		if (!started) StartReturningPlayer();
 		started = true;
 		data.currentWorldId = world;
