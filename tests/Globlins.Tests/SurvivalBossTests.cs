@@ -19,6 +19,16 @@ public class SurvivalBossTests : GameTest
 		return sbLevel.Instance;
 	}
 
+	/// A survival level node added to the current world, played instead of the level asked for
+	static void AddLevel(string attributesAndStages)
+	{
+		XmlNode world = sbGameData.Instance.worldInfo[sbGameData.Instance.currentWorldId].xmlNode;
+		XmlDocumentFragment node = world.OwnerDocument.CreateDocumentFragment();
+		node.InnerXml = "<level id=\"9\" type=\"survival\" bonusValue=\"10\" " + attributesAndStages + "</level>";
+		world.AppendChild(node);
+		sbGameData.Instance.currentLevelId = world.ChildNodes.Count - 1;
+	}
+
 	static sbBubble Cell(string name) { return Host.Find(name).GetComponent<sbBubble>(); }
 
 	static int Coins { get { return sbGameData.Instance.userCoins; } }
@@ -53,13 +63,7 @@ public class SurvivalBossTests : GameTest
 	[Fact]
 	public void AStageHidesTheTankAndPowerUpsItNamesAndTheLevelIsLostWhenTheDropsRunOut()
 	{
-		var level = (sbLevelSurvival)Play(1, 0, () => {
-			XmlNode world = sbGameData.Instance.worldInfo[1].xmlNode;
-			XmlDocumentFragment node = world.OwnerDocument.CreateDocumentFragment();
-			node.InnerXml = "<level id=\"7\" type=\"survival\" ammo=\"1\" bonusValue=\"10\"><stage file=\"World1/Survival03a\" hideTank=\"1\" hidePowerUps=\"13\" /></level>";
-			world.AppendChild(node);
-			sbGameData.Instance.currentLevelId = world.ChildNodes.Count - 1;
-		});
+		var level = (sbLevelSurvival)Play(1, 0, () => AddLevel("ammo=\"1\"><stage file=\"World1/Survival03a\" hideTank=\"1\" hidePowerUps=\"13\" />"));
 		Assert.False(sbHUDTank.Instance.gameObject.activeSelf);
 		Assert.False(sbPowerUp.undo.obj.activeSelf);
 		Assert.True(sbPowerUp.transmute.obj.activeSelf);
@@ -144,12 +148,13 @@ public class SurvivalBossTests : GameTest
 	[Fact]
 	public void GadgetsChangeTheCreaturesThePricesTheScoreAndTheDrops()
 	{
-		var level = (sbLevelSurvival)Play(2, 1, () => {
+		var level = (sbLevelSurvival)Play(2, 0, () => {
 			foreach (sbGadget.Type type in Enum.GetValues(typeof(sbGadget.Type))) sbGameData.Instance.SetGadgetState(type.ToString(), (int)sbGadget.State.enabled);
 			sbGadget.Init();
 			sbGadget.gadgets[sbGadget.Type.criticalPoints] = new sbGadget(sbGadget.Type.criticalPoints, 0, 100);
 			sbGadget.gadgets[sbGadget.Type.criticalDrops] = new sbGadget(sbGadget.Type.criticalDrops, 0, 100);
 			sbGadget.gadgets[sbGadget.Type.creatureInflate] = new sbGadget(sbGadget.Type.creatureInflate, 0, 7);
+			AddLevel("ammo=\"5\" maxAmmo=\"15\"><stage file=\"World2/Survival02a\" /><stage file=\"World2/Survival02b\" />");
 		});
 		sbBubble[] creatures = UnityEngine.Object.FindObjectsOfType<sbBubble>();
 		foreach (sbBubble creature in creatures) if (creature.bubbleType == sbBubble.BubbleType.bubbleGift) creature.bubbleType = sbBubble.BubbleType.bubbleNormal;
