@@ -51,6 +51,7 @@ namespace UnityEngine
 			if (!all) return;
 			pendingDestroys.Clear();
 			delayedDestroys.Clear();
+			fixedAccumulator = 0f;
 			Time.Reset();
 			Input.Reset();
 		}

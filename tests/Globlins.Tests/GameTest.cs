@@ -16,10 +16,14 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
-		// One game per process in Unity: drop the static event subscriptions of the games of earlier tests
+		// One game per process in Unity: the game's static state starts anew, as after a domain reload
 		foreach (Type type in typeof(sbMainController).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !type.ContainsGenericParameters) f.SetValue(null, null);
+				if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+		}
 		Environment.SetEnvironmentVariable("GLOBLINS_DATA", data);
 		Console.SetOut(output);
 		Engine.ClearScene(true);
