@@ -28,7 +28,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-		public bool CompareTag(string t) { return owner.tag == t; }
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
@@ -99,22 +98,16 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal List<Engine.Routine> routines = new List<Engine.Routine>();
 		[NonSerialized] internal List<Engine.Invocation> invokes = new List<Engine.Invocation>();
-		public bool useGUILayout { get; set; }
-
-		public static void print(object message) { Debug.Log(message); }
 
 		#region Coroutines
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return Engine.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
+			return Engine.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
 		}
-		public void StopCoroutine(string methodName) { foreach (var r in routines.Where(r => r.methodName == methodName).ToArray()) r.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var r in routines.Where(r => r.root == routine).ToArray()) r.Stop(); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.routine.Stop(); }
 		public void StopAllCoroutines() { foreach (var r in routines.ToArray()) r.Stop(); }
 		#endregion
 
@@ -126,8 +119,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.methodName == methodName); }
-		public bool IsInvoking() { return invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.methodName == methodName); }
 		#endregion
 	}
 }

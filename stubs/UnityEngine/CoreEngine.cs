@@ -131,15 +131,13 @@ namespace UnityEngine
 		public class Routine
 		{
 			internal MonoBehaviour owner;
-			internal IEnumerator root;
-			internal string methodName;
 			internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			internal object waitFor;
 			internal bool done, endOfFrame;
 			internal void Stop() { done = true; owner.routines.Remove(this); }
 		}
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInScene)
@@ -147,7 +145,7 @@ namespace UnityEngine
 				Debug.LogWarning("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return new Coroutine(new Routine { done = true, owner = owner });
 			}
-			var r = new Routine { owner = owner, root = routine, methodName = methodName };
+			var r = new Routine { owner = owner };
 			r.stack.Push(routine);
 			owner.routines.Add(r);
 			var handle = new Coroutine(r);
@@ -274,11 +272,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// Runs frames of 1/60 s for that much game time (real time when the game is paused with timeScale 0).
-		public static void Run(float seconds)
-		{
-			for (int n = Math.Max(1, (int)Math.Round(seconds * 60f)); n > 0; n--) Frame(1f / 60f);
-		}
 		#endregion
 	}
 
@@ -286,27 +279,21 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; }
 		public static float fixedDeltaTime { get; set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static int frameCount { get; private set; }
 		static Time() { Reset(); }
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+			time = deltaTime = realtimeSinceStartup = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
-			frameCount = 0;
 		}
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = dt;
 			realtimeSinceStartup += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			frameCount++;
 		}
 	}
 
@@ -315,7 +302,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		/// The host presses a key for the next frame.
 		public static void PressKey(KeyCode key) { down.Add(key); }
 		internal static void EndFrame() { down.Clear(); }
@@ -353,6 +339,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

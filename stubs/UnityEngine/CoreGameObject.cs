@@ -174,7 +174,6 @@ namespace UnityEngine
 		#endregion
 
 		#region Find
-		public bool CompareTag(string t) { return tag == t; }
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))

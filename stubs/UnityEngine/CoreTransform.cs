@@ -75,15 +75,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true;
-			return false;
-		}
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-		public void SetAsLastSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Insert(0, this); } }
 
 		/// Finds a child by name, or by a path of names separated by "/"; inactive children are found too.
 		public Transform Find(string path)
@@ -118,7 +109,6 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -128,7 +118,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }

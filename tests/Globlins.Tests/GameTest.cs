@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -10,24 +12,32 @@ using Xunit;
 /// Each test plays a fresh game: its own GLOBLINS_DATA folder, the console captured, the player's commands.
 public abstract class GameTest : IDisposable
 {
+	static readonly Dictionary<FieldInfo, object> initialStatics = StaticsOfTheGame();
 	readonly string data = Path.Combine(Path.GetTempPath(), "globlins-test-" + Guid.NewGuid().ToString("N"));
 	readonly StringWriter output = new StringWriter();
 	readonly TextWriter console = Console.Out;
 
 	protected GameTest()
 	{
-		// One game per process in Unity: the game's static state starts anew, as after a domain reload
-		foreach (Type type in typeof(sbMainController).Assembly.GetTypes())
-		{
-			if (type.ContainsGenericParameters) continue;
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
-		}
+		// One game per process in Unity: the game's static state starts as it was before any game ran
+		foreach (var field in initialStatics) field.Key.SetValue(null, field.Value);
 		Environment.SetEnvironmentVariable("GLOBLINS_DATA", data);
 		Console.SetOut(output);
 		Engine.ClearScene(true);
 		UnityEngine.Random.seed = 1;
+	}
+
+	static Dictionary<FieldInfo, object> StaticsOfTheGame()
+	{
+		var statics = new Dictionary<FieldInfo, object>();
+		foreach (Type type in typeof(sbMainController).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters) continue;
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsInitOnly && !f.IsLiteral) statics[f] = f.GetValue(null);
+		}
+		return statics;
 	}
 
 	/// Everything printed so far: the game's log, alerts, URLs, and the commands' answers.

@@ -7,7 +7,7 @@ using Xunit;
 public class PuzzleTests : GameTest
 {
 	const string Lose = "PopupGameOutOfDrops(Clone)/Buttons/";
-	sbGameData data = sbGameData.Instance;
+	sbGameData data { get { return sbGameData.Instance; } }
 	bool started;
 
 	/// Starts world W's level N as the intro popup's Play does; a fixed random sequence makes no creature a gift.
