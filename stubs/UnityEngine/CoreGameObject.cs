@@ -45,7 +45,6 @@ namespace UnityEngine
 
 		#region Active
 		public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value)
 		{
 			if (destroyed) return;

@@ -32,14 +32,6 @@ namespace UnityEngine
 
 		#region Instantiate
 		public static Object Instantiate(Object original) { return Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Clone(original, null);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
 
 		/// Clones the hierarchy of a GameObject or component (assets are returned as they are), then runs Awake/OnEnable.

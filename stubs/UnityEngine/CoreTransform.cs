@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal readonly List<Transform> children = new List<Transform>();
@@ -118,16 +116,11 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
-		public void Translate(Vector3 v) { Translate(v, Space.Self); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+		/// Moves along the transform's own axes, in world units (Unity's Space.Self).
+		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
+		/// Turns about the transform's own axes (Unity's Space.Self).
+		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 eulers, Space space)
-		{
-			if (space == Space.Self) localRotation = localRotation * Quaternion.Euler(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
-		}
 		#endregion
 	}
 }
