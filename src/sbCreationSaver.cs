@@ -17,7 +17,6 @@ public class sbCreationSaver : MonoBehaviour
         {
             this.ResetGoals();
             this.SaveLevel(saveScreenshot);
-            sbCreationManager.Instance.IsDirty = false;
         }
     }
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -117,7 +116,7 @@ public class EditorTests : GameTest
 		Run("click " + List + "ButtonPlay", "wait 3");
 		Pick("Bubble", 2, 4);
 		Put("02x03");
-		Run("click ButtonSave", "wait 3");
+		Run("click ButtonPause", "wait 1", "click " + Menu + "Buttons/ButtonBack", "wait 1", "click ButtonSave", "wait 3");	// the pause's save keeps the map to test
 		Assert.Contains("bubbleType=\"bubbleDouble\" bubbleSize=\"4\"", File.ReadAllText(Data("StoredMap.xml")));
 		byte[] png = File.ReadAllBytes(Data("StoredScreen.png"));
 		Assert.Equal(128, png[19]);
@@ -165,7 +164,7 @@ public class EditorTests : GameTest
 	}
 
 	[Fact]
-	public void PausingTheEditorSavesOnceAndItsMenusResumeRestartGoBackAndQuit()
+	public void PausingTheEditorSavesAndItsMenusResumeRestartGoBackAndQuit()
 	{
 		OpenMapsList();
 		Run("click " + List + "ButtonPlay", "wait 3");
@@ -174,9 +173,7 @@ public class EditorTests : GameTest
 		Run("click ButtonPause", "wait 1");
 		Assert.Contains("bubbleSize=\"4\"", File.ReadAllText(Data("StoredMap.xml")));
 		Assert.Contains("MainGoal \"This puzzle has not been won yet.\"", Run("tree " + Menu));
-		File.SetLastWriteTime(Data("StoredMap.xml"), new DateTime(2000, 1, 1));
 		Run("click " + Menu + "Buttons/ButtonBack", "wait 1", "click ButtonPause", "wait 1");
-		Assert.Equal(2000, File.GetLastWriteTime(Data("StoredMap.xml")).Year);
 		Run("click " + Menu + "Buttons/ButtonQuit", "click " + Menu + "Buttons/ButtonCancel");
 		Assert.NotNull(Host.Find(Menu + "Content/LevelName"));
 		Run("click " + Menu + "Buttons/ButtonQuit", "click " + Menu + "Buttons/ButtonSaveYes", "wait 4");

@@ -135,6 +135,7 @@ public class MenusTests : GameTest
 		Assert.Equal(1, blitz.level);
 		Assert.Equal(score + 1000, blitz.score);
 		Assert.Equal(ammo + 3, blitz.ammo);
+		Assert.Equal(ammo + 3 + "", sbHUDTank.Instance.dropsLabel.text);
 		Assert.Equal(28, blitz.numOfTargets);
 		Assert.Equal(28, blitz.maxNumOfTargets);
 		Assert.Contains(score + 1000 + "", Run("wait 1", "tree HUD-Score(Clone)").Replace(",", ""));

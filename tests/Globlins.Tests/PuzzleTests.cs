@@ -67,7 +67,7 @@ public class PuzzleTests : GameTest
 		Assert.InRange(slowest, 0f, 0.001f);
 		Assert.Equal(1f, Time.timeScale);
 		Run("wait 3");
-		Assert.Equal(101, data.userCoins);	// 8 - 1 + 7 / 3 drops: one over the tank
+		Assert.Equal(103, data.userCoins);	// 8 - 1 + 7 / 3 drops: one over the tank, and a coin a bulb
 		Assert.Contains("Text \"G\"", Run("tree HUD(Clone)"));
 		Assert.True(Bulb("BonusGoal"));	// combo 7 >= 3
 	}
@@ -84,6 +84,7 @@ public class PuzzleTests : GameTest
 		Assert.True(Bulb("MainGoal") && Bulb("BonusGoal"));	// clearAll
 		Assert.False(sbTileManager.Instance.special.enabled);	// the level is over: no last-drop pulse
 		Assert.Equal("2,0,0,0,0,0", PlayerPrefs.GetString("levelTokens1"));
+		Assert.Equal(102, data.userCoins);	// a coin a bulb
 		Assert.Equal(41, data.dropsInBank);	// 50 - 10 + the drop left
 		Assert.Single(Regex.Matches(Log, "game:2:win"));
 
@@ -99,6 +100,7 @@ public class PuzzleTests : GameTest
 		Tap("03x05", "01x03", "01x03");
 		Assert.True(Bulb("BonusGoal"));
 		Assert.Equal("2,2,0,0,0,0", PlayerPrefs.GetString("levelTokens1"));
+		Assert.Equal(104, data.userCoins);	// just the bulb gained on the replay
 		Assert.Equal(2, data.lastLevelCompleted);
 		Run("click ButtonContinue", "wait 3");
 		Assert.NotNull(Host.Find("MenuLevelSelection(Clone)"));

@@ -58,6 +58,7 @@ public class SurvivalBossTests : GameTest
 		Assert.Equal(65, level.score);
 		Assert.Contains("Level Complete!", Run("tree PopupGame(Clone)"));
 		Assert.Equal(2, sbGameData.Instance.worldInfo[1].levelTokens[2]);
+		Assert.Contains("CoinsGained \"" + (Coins - 100) + "\"", Run("wait 3", "tree PopupGame(Clone)"));
 	}
 
 	[Fact]

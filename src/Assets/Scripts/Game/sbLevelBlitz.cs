@@ -247,6 +247,7 @@ public class sbLevelBlitz : sbLevel
 			ammo += (int)sbGadget.gadgets[sbGadget.Type.extraDrops].effectValue;
 		}
 		ammo++;
+		SingletonMonoBehaviour<sbHUDTank>.Instance.UpdateAmmo(0.5f);
 		score += _scoreNextLevel;
 		_level++;
 		LoadBlitzLevel();

@@ -219,6 +219,7 @@ public class sbGameData
 		{
 			world.levelTokens[currentLevelId] += gain;
 			SetString("levelTokens" + currentWorldId, string.Join(",", world.levelTokens));
+			UpdateCoins(gain);
 			if(world.levelsCompleted == world.levelTokens.Length)
 				CompleteWorld(currentWorldId);
 		}
