@@ -134,6 +134,17 @@ public class CoinsTests : GameTest
 		Run("key Escape", "wait 1");	// closes the store back to the profile
 		Assert.Null(Host.Find("PopupStore(Clone)"));
 		Assert.NotNull(Host.Find("MenuProfile(Clone)"));
+
+		Run("click Tabs/ButtonGadgets", "wait 2");
+		sbMainController.Instance.OpenStorePopup();
+		UnityEngine.Object.FindObjectOfType<sbPopupStore>().gameObject.AddComponent<sbPopupCloser>();	// a store that closes the other popups
+		Run("wait 1");
+		Assert.Null(Host.Find("PopupGadgets(Clone)"));
+		Run("key Escape", "wait 1");	// the back button closes the store, then leaves the profile
+		Assert.Null(Host.Find("PopupStore(Clone)"));
+		Assert.NotNull(Host.Find("MenuProfile(Clone)"));
+		Run("key Escape", "wait 2");
+		Assert.NotNull(Host.Find("MenuMain(Clone)"));
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using AssemblyCSharp;
@@ -110,7 +111,7 @@ public class FriendsTests : GameTest
 		Run("resume", "wait 0.5");
 		Assert.Equal("Jo \"Ace\"", Friend("1001").name);
 		Assert.Equal(new DateTime(), Friend("fakeZeeID").timeOfHelp);
-		Assert.Equal(new[] { "1001", "1002" }, sbFacebookManager.Instance.clientFriendList.Select(f => f.id));
+		Assert.Equal(new[] { "1002" }, sbFacebookManager.Instance.clientFriendList.Select(f => f.id));	// the installed friend is no non-user
 	}
 
 	[Fact]
@@ -167,6 +168,11 @@ public class FriendsTests : GameTest
 		Assert.Contains("ALERT Puzzle Shared", Log);
 		Assert.Null(Host.Find("PopupLevelEditor(Clone)/Loading"));
 		Assert.Contains("bonusValue=\\\"30\\\"", File.ReadAllText(Data("facebook.json")));
+		Run("click " + List + "ButtonShare", "wait 0.1", "key Escape", "wait 0.1");	// the list closed during a share lets go of it
+		Assert.Null(Host.Find("PopupLevelEditor(Clone)"));
+		Assert.Null(typeof(sbFBServerManager).GetField("ShareStatusUpdated", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+		Run("answer 1", "wait 0.1", "answer 0");
+		File.WriteAllText(Data("facebook.json"), File.ReadAllText(Data("facebook.json")).Replace("\"from\":\"1000\"", "\"from\":{\"id\":\"1000\",\"name\":\"Local User\"}"));	// the creator as the graph gives it
 
 		FacebookCombo.launchUrl = "https://apps.facebook.com/globlins/?puzzleId=1001";
 		Host.Boot();
@@ -174,6 +180,7 @@ public class FriendsTests : GameTest
 		Assert.True(sbLevel.Instance is sbLevelEditorPlayMode);
 		Assert.Equal(2, sbEditorData.Instance.GetMapCount());
 		Assert.Equal("1001", sbEditorData.Instance.GetPuzzleIdFromRawLevelData(File.ReadAllText(Data("SavedMap02.xml"))));
+		Assert.Contains("facebookId=\"1000\"", File.ReadAllText(Data("SavedMap02.xml")));
 		Run("click ButtonPause", "url https://www.facebook.com/appcenter/globlins?fb_source=notification&request_ids=1002", "wait 3");
 		Assert.Equal(2, sbEditorData.Instance.GetMapCount());
 		Assert.DoesNotContain("\"1002\"", File.ReadAllText(Data("facebook.json")));

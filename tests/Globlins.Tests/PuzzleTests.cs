@@ -43,6 +43,10 @@ public class PuzzleTests : GameTest
 		Play(1, 4);
 		Tap("01x01");	// each detour carries a pair of the double creature's drops to the size 2 one
 		Assert.Equal(0, sbLevel.Instance.numOfTargets);
+		Play(1, 4);
+		sbDrop.SetDrop(Host.Find("01x01").GetComponent<sbBubble>(), 89.99f, 0);	// an angle the engine reports just under a right angle
+		Run("wait 2.5");
+		Assert.Equal(3, Size("03x03"));	// the detour still turns it
 		Play(2, 1);
 		Tap("01x01");	// armoured at the start: the drop is lost
 		Assert.Equal(2, Size("01x01"));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -151,7 +152,10 @@ public class SurvivalBossTests : GameTest
 	{
 		var level = (sbLevelSurvival)Play(2, 0, () => {
 			foreach (sbGadget.Type type in Enum.GetValues(typeof(sbGadget.Type))) sbGameData.Instance.SetGadgetState(type.ToString(), (int)sbGadget.State.enabled);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");	// a device whose numbers have a decimal comma
 			sbGadget.Init();
+			CultureInfo.CurrentCulture = culture;
 			sbGadget.gadgets[sbGadget.Type.criticalPoints] = new sbGadget(sbGadget.Type.criticalPoints, 0, 100);
 			sbGadget.gadgets[sbGadget.Type.criticalDrops] = new sbGadget(sbGadget.Type.criticalDrops, 0, 100);
 			sbGadget.gadgets[sbGadget.Type.creatureInflate] = new sbGadget(sbGadget.Type.creatureInflate, 0, 7);

@@ -165,8 +165,12 @@ public class sbFBServerManager
 		Facebook.instance.graphRequest(puzzleId, HTTPVerb.GET, delegate(string error, object result)
 		{
 			Dictionary<string, object> puzzle = result as Dictionary<string, object>;
+			// The creator: its id, or the graph's {id, name} object, if any
+			object creator = null;
+			if(puzzle != null && puzzle.TryGetValue("from", out creator) && creator is Dictionary<string, object>)
+				((Dictionary<string, object>)creator).TryGetValue("id", out creator);
 			if(puzzle != null && puzzle.ContainsKey("level"))
-				PlayerPrefs.SetString("importedData", MarkLevel((string)puzzle["level"], puzzleId, (string)puzzle["from"]));
+				PlayerPrefs.SetString("importedData", MarkLevel((string)puzzle["level"], puzzleId, creator as string));
 			else
 				Debug.LogWarning("No shared map " + puzzleId + ": " + error);
 			

@@ -698,8 +698,8 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 
 					object outIsInstalled;
 
-					if (dict1.TryGetValue ("installed", out outIsInstalled) && !FindADropFriend((string)dict1 ["id"])) {
-						bufferClientFriendListThatAreLoggedIn.Add (ff);
+					if (dict1.TryGetValue ("installed", out outIsInstalled)) {
+						if (!FindADropFriend((string)dict1 ["id"])) bufferClientFriendListThatAreLoggedIn.Add (ff);
 					} else {
 						clientFriendList.Add (ff);
 					}

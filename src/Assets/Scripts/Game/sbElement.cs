@@ -109,14 +109,14 @@ public class sbElement : sbCell
 			
 			case ElementType.elementBlockOneDir:
 			{
-				if (((int)drop.transform.localEulerAngles.z + (elementState * 90)) % 180 != 0) drop.Splash();
+				if ((Mathf.RoundToInt(drop.transform.localEulerAngles.z) + (elementState * 90)) % 180 != 0) drop.Splash();
 				else drop.SetPosition(id, drop.transform.localPosition);
 				break;
 			}
 			
 			case ElementType.elementDetour:
 			{
-				if ((int)(drop.transform.localEulerAngles.z % 90) == 0)
+				if (Mathf.RoundToInt(drop.transform.localEulerAngles.z) % 90 == 0)
 				{
 					drop.SetAngle((float)(elementState * 90));
 					drop.SetPosition(id, transform.localPosition);
@@ -129,9 +129,9 @@ public class sbElement : sbCell
 			
 			case ElementType.elementChanger:
 			{
-				if ((int)(drop.transform.localEulerAngles.z % 90) == 0)
+				if (Mathf.RoundToInt(drop.transform.localEulerAngles.z) % 90 == 0)
 				{
-					int result = ((int)drop.transform.localEulerAngles.z + (elementState * 90)) % 180;
+					int result = (Mathf.RoundToInt(drop.transform.localEulerAngles.z) + (elementState * 90)) % 180;
 					drop.RotateAngle(result < 1 ? -90 : 90);
 					drop.SetPosition(id, transform.localPosition);
 				}
@@ -141,7 +141,7 @@ public class sbElement : sbCell
 			
 			case ElementType.elementBouncer:
 			{
-				if (((int)drop.transform.localEulerAngles.z + (elementState * 90)) % 180 == 0)
+				if ((Mathf.RoundToInt(drop.transform.localEulerAngles.z) + (elementState * 90)) % 180 == 0)
 				{
 					drop.RotateAngle(180);
 					drop.SetPosition(id, drop.transform.localPosition);

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 
 public abstract class sbLevel : SingletonMonoBehaviour<sbLevel>
 {
@@ -184,14 +185,14 @@ public abstract class sbLevel : SingletonMonoBehaviour<sbLevel>
 				XmlNode scaleNode = decoNode.Attributes.GetNamedItem("scale");
 				XmlNode rotationNode = decoNode.Attributes.GetNamedItem("rotation");
 				GameObject deco = NGUITools.AddChild(decos, (GameObject)Resources.Load("Decos/" + decoNode.Attributes.GetNamedItem("name").Value));
-				deco.transform.localPosition = new Vector3(float.Parse(decoNode.Attributes.GetNamedItem("x").Value), float.Parse(decoNode.Attributes.GetNamedItem("y").Value), zNode != null ? float.Parse(zNode.Value) : 0.0f);
+				deco.transform.localPosition = new Vector3(float.Parse(decoNode.Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture), float.Parse(decoNode.Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture), zNode != null ? float.Parse(zNode.Value, CultureInfo.InvariantCulture) : 0.0f);
 				if (scaleNode != null)
 				{
-					deco.transform.localScale = new Vector3(float.Parse(scaleNode.Value), float.Parse(scaleNode.Value));
+					deco.transform.localScale = new Vector3(float.Parse(scaleNode.Value, CultureInfo.InvariantCulture), float.Parse(scaleNode.Value, CultureInfo.InvariantCulture));
 				}
 				if (rotationNode != null)
 				{
-					deco.transform.localEulerAngles = new Vector3(0.0f, 0.0f, float.Parse(rotationNode.Value));
+					deco.transform.localEulerAngles = new Vector3(0.0f, 0.0f, float.Parse(rotationNode.Value, CultureInfo.InvariantCulture));
 				}
 				deco.name = decoNode.Attributes.GetNamedItem("name").Value;
 			}

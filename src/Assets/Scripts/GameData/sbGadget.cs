@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class sbGadget
@@ -49,7 +50,7 @@ public class sbGadget
 		{
 			Type type = (Type)System.Enum.Parse(typeof(Type), g.ChildNodes.Item(i).Attributes.GetNamedItem("type").Value);
 			int cost = int.Parse(g.ChildNodes.Item(i).Attributes.GetNamedItem(priceTag).Value);
-			float value = float.Parse(g.ChildNodes.Item(i).Attributes.GetNamedItem("value").Value);
+			float value = float.Parse(g.ChildNodes.Item(i).Attributes.GetNamedItem("value").Value, CultureInfo.InvariantCulture);
 			gadgets[type] = new sbGadget(type, cost, value);
 		}
 	}

@@ -114,7 +114,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 		}
 		
 		// originally this was on OnBubbleClicked but this power up can be applied outside of a clicked bubble situation
-		numOfPowerUpsUsedInLevel++;
+		numOfPowerUpsUsedInLevel += sbPowerUp.extraDrop.isSelected ? 1 : -1;
 		
 		if(onPowerUpClickEvent != null)
 			onPowerUpClickEvent((sbPowerUp)sbPowerUp.extraDrop);

@@ -14,7 +14,7 @@ public class sbPopup : MonoBehaviour {
 	protected UILabel _title;							// UILabel of the object that holds the popup title
 	protected GameObject _buttons;						// Store a reference to where the buttons go for positioning
 	protected GameObject _content;						// Store a reference to where the content goes for positioning
-	protected GameObject _prevReceiver;
+	public GameObject _prevReceiver;
 	
 	protected virtual void Awake() {
 		// Load the proper Popup Frame for the type of popup it is. Uses 1 of 3 prefabs

@@ -39,10 +39,10 @@ public class sbPopupGadgetsButton : MonoBehaviour
 	{
 		if(_gadget.state == sbGadget.State.enabled)
 		{
-			_tempColor.r = enabledColor_1.r + _colorDifferenceToAddForEnabledAnimation.r * (float)System.Math.Sin(_animationPosition);
-			_tempColor.g = enabledColor_1.g + _colorDifferenceToAddForEnabledAnimation.g * (float)System.Math.Sin(_animationPosition);
-			_tempColor.b = enabledColor_1.b + _colorDifferenceToAddForEnabledAnimation.b * (float)System.Math.Sin(_animationPosition);
-			_tempColor.a = enabledColor_1.a + _colorDifferenceToAddForEnabledAnimation.a * (float)System.Math.Sin(_animationPosition);
+			_tempColor.r = enabledColor_2.r + _colorDifferenceToAddForEnabledAnimation.r * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
+			_tempColor.g = enabledColor_2.g + _colorDifferenceToAddForEnabledAnimation.g * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
+			_tempColor.b = enabledColor_2.b + _colorDifferenceToAddForEnabledAnimation.b * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
+			_tempColor.a = enabledColor_2.a + _colorDifferenceToAddForEnabledAnimation.a * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
 			icon.color = _tempColor;
 
 			_animationPosition += DegreeToRadian((6.5f));
@@ -77,7 +77,7 @@ public class sbPopupGadgetsButton : MonoBehaviour
 				icon.alpha = 1f;
 				break;
 			case sbGadget.State.disabled:
-				icon.color = lockedColor;
+				icon.color = disabledColor;
 				icon.alpha = 0.7f;
 				break;
 		}

@@ -213,6 +213,12 @@ public class sbPopupLevelEditor : sbPopup
         }
     }
 
+	void OnDestroy()
+	{
+		sbFBServerManager.ProcessEnded -= HideShareLoading;
+		sbFBServerManager.ShareStatusUpdated -= UpdateSharingProcess;
+	}
+
     void ShareViaFacebookButton()
     {
         ShowShareLoading();
