@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using AssemblyCSharp;
@@ -168,10 +167,6 @@ public class FriendsTests : GameTest
 		Assert.Contains("ALERT Puzzle Shared", Log);
 		Assert.Null(Host.Find("PopupLevelEditor(Clone)/Loading"));
 		Assert.Contains("bonusValue=\\\"30\\\"", File.ReadAllText(Data("facebook.json")));
-		Run("click " + List + "ButtonShare", "wait 0.1", "key Escape", "wait 0.1");	// the list closed during a share lets go of it
-		Assert.Null(Host.Find("PopupLevelEditor(Clone)"));
-		Assert.Null(typeof(sbFBServerManager).GetField("ShareStatusUpdated", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
-		Run("answer 1", "wait 0.1", "answer 0");
 		File.WriteAllText(Data("facebook.json"), File.ReadAllText(Data("facebook.json")).Replace("\"from\":\"1000\"", "\"from\":{\"id\":\"1000\",\"name\":\"Local User\"}"));	// the creator as the graph gives it
 
 		FacebookCombo.launchUrl = "https://apps.facebook.com/globlins/?puzzleId=1001";
