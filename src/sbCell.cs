@@ -79,7 +79,7 @@ public class sbCell : MonoBehaviour
         sbCell cell = LoadPrefab<sbCell>(parent, cellType);
         if (cellType == sbCell.Type.boundary)
         {
-            GameObject boundaryHitArea = NGUITools.AddChild(cell.gameObject, (GameObject)Resources.Load("Game/Boundary")) as GameObject;
+            GameObject boundaryHitArea = NGUITools.AddChild(cell.gameObject, (GameObject)Resources.Load("Game/Boundary"));
             cell.hitCollider = boundaryHitArea.GetComponent<BoxCollider2D>();
         }
         if (sbLevel.Instance is sbLevelEditor)
@@ -93,7 +93,7 @@ public class sbCell : MonoBehaviour
 
     protected static T LoadPrefab<T>(GameObject parent, sbCell.Type cellType) where T : sbCell
     {
-        GameObject prefab = NGUITools.AddChild(parent, (GameObject)Resources.Load("Game/Cell")) as GameObject;
+        GameObject prefab = NGUITools.AddChild(parent, (GameObject)Resources.Load("Game/Cell"));
         T cell = prefab.AddComponent<T>();
         cell.type = cellType;
         cell.background = prefab.transform.FindChild("Background").GetComponent<SpriteRenderer>();

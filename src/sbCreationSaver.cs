@@ -120,7 +120,7 @@ public class sbCreationSaver : MonoBehaviour
     private void AddAttribute(XmlDocument xmlDoc, XmlNode node, string attrName, string attrValue)
     {
         XmlAttribute attr = xmlDoc.CreateAttribute(attrName);
-        attr.Value = attrValue.ToString();
+        attr.Value = attrValue;
 
         node.Attributes.Append(attr);
     }

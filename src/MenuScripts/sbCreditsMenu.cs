@@ -148,8 +148,7 @@ public class sbCreditsMenu : MonoBehaviour {
 				//Loop through all the name of each title 
 				foreach(XmlNode name in scCredit)
 				{
-					string scName = name.InnerText;
-					credit.personList.Add(scName);
+					credit.personList.Add(name.InnerText);
 				}
 				
 				creditTitles.Add(credit);

@@ -11,7 +11,7 @@ public static class NGUITools
 
 	/// An instance of the prefab under the parent; as in NGUI its local transform is reset (position zero,
 	/// no rotation, scale one) and it takes the parent's layer. Its name keeps Unity's "(Clone)".
-	public static GameObject AddChild(GameObject parent, GameObject prefab) { return Attach(parent, (GameObject)Object.Instantiate(prefab)); }
+	public static GameObject AddChild(GameObject parent, GameObject prefab) { return Attach(parent, Object.Instantiate(prefab)); }
 
 	static GameObject Attach(GameObject parent, GameObject go)
 	{

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// The rules of the saved game data that the jobs rest on.
+/// The rules of the saved game data.
 public class DataTests : GameTest
 {
 	[Fact]

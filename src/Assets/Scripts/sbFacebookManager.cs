@@ -185,9 +185,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 	
 	string GenerateFriendImagePath (string friendId)
 	{		
-		string newFilePath = FRIEND_IMAGES_FOLDER_PATH + @"/" + friendId + ".png";
-		
-		return newFilePath;
+		return FRIEND_IMAGES_FOLDER_PATH + @"/" + friendId + ".png";
 	}
 	
 	public void SaveFacebookImageToDevice (Texture2D tex, string friendId)
@@ -573,7 +571,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 		}
 		tempFriendData = tempFriendData + "]}";
 
-		sbGameData.Instance.UpdateSavedDropFriendData (tempFriendData.ToString ());
+		sbGameData.Instance.UpdateSavedDropFriendData (tempFriendData);
 	}
 
 	void ExtractDropFriendData ()
@@ -664,8 +662,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 					continue;
 				}
 			}
-			sbFacebookFriend tempFF = bufferClientFriendListThatAreLoggedIn[i];
-			visibleFriendListThatAreLoggedIn.Add (tempFF);
+			visibleFriendListThatAreLoggedIn.Add (bufferClientFriendListThatAreLoggedIn[i]);
 		}
 	}
 	
@@ -826,7 +823,7 @@ public class sbFacebookManager : SingletonMonoBehaviour<sbFacebookManager>
 			Debug.Log ("Facebook.instance.postMessageWithLink");
 			Facebook.instance.postMessageWithLink(string.Empty, "https://www.facebook.com/YOUR_PAGE_ID", "World Completed Post", PostingMessageCompletionFunction);
 			Debug.Log ("Facebook.instance.post");
-			((P31RestKit)Facebook.instance).post("https://www.facebook.com/YOUR_PAGE_ID", PostingMessageCompletionFunction);
+			Facebook.instance.post("https://www.facebook.com/YOUR_PAGE_ID", PostingMessageCompletionFunction);
 		}
 	}
 

@@ -34,7 +34,7 @@ public class sbElement : sbCell
 
 	public static sbCell Create(GameObject parent, ElementType elementType, int elementState)
 	{
-		sbElement cell = (sbElement)LoadPrefab<sbElement>(parent, Type.element);
+		sbElement cell = LoadPrefab<sbElement>(parent, Type.element);
 		cell.elementType = elementType;
 		cell.elementState = elementState;
 
@@ -118,7 +118,7 @@ public class sbElement : sbCell
 			{
 				if (Mathf.RoundToInt(drop.transform.localEulerAngles.z) % 90 == 0)
 				{
-					drop.SetAngle((float)(elementState * 90));
+					drop.SetAngle(elementState * 90);
 					drop.SetPosition(id, transform.localPosition);
 					animator.SetTrigger("glow");
 					GameServiceManager.UpdateAchievement("detour", 1);
@@ -157,7 +157,7 @@ public class sbElement : sbCell
 			{
 				if (element.GetComponent<sbElementPortal>().connectedPortalId != 0)
 				{
-					sbCell cell = SingletonMonoBehaviour<sbLevel>.Instance.cells[(int)element.GetComponent<sbElementPortal>().connectedPortalId];
+					sbCell cell = SingletonMonoBehaviour<sbLevel>.Instance.cells[element.GetComponent<sbElementPortal>().connectedPortalId];
 					drop.SetPosition(cell.id, cell.transform.localPosition);
 					animator.SetTrigger("teleport");
 					NGUITools.PlaySound(SingletonMonoBehaviour<sbSoundManager>.Instance.GetAudioClip("Boards_Teleport"));
@@ -182,7 +182,7 @@ public class sbElement : sbCell
 					if (_updateTimer <= 0)
 					{
 						animator.SetBool("isOn", !animator.GetBool("isOn"));
-						_updateTimer += (int)elementState;
+						_updateTimer += elementState;
 					}
 				}
 			}

@@ -66,10 +66,10 @@ public class sbLevelBlitz : sbLevel
 		for (int worldIndex = 0; worldIndex < _levelData.Length; ++worldIndex)
 		{
 			if (sbGameData.Instance.IsWorldUnlocked(worldIndex))
-			  availableWorldIDs.Add((int)worldIndex);
+			  availableWorldIDs.Add(worldIndex);
 		}
 		
-		int levelDataIndex = availableWorldIDs[Random.Range((int)0, availableWorldIDs.Count)];
+		int levelDataIndex = availableWorldIDs[Random.Range(0, availableWorldIDs.Count)];
 	 
 		LoadLevel(sbTools.LoadTextAsset(_levelData[levelDataIndex ]));
 		XmlNode levelNode = stageXml.SelectSingleNode("/level");

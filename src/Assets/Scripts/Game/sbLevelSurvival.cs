@@ -186,7 +186,7 @@ public class sbLevelSurvival : sbLevel {
 		base.OnBurst(numOfDrops, cell);
 
 		// calculat the base points (smooth combo)
-		float calc = (1 + (float)numOfCombos) * _scoreMultiplier;
+		float calc = (1 + numOfCombos) * _scoreMultiplier;
 
 		// give the appropriate amount based on upgrade			
 		if (sbGadget.gadgets[sbGadget.Type.criticalPoints].isEnabled && UnityEngine.Random.Range(0, 100) < sbGadget.gadgets[sbGadget.Type.criticalPoints].effectValue)

@@ -35,8 +35,7 @@ public class sbPopupFriendDropButton : MonoBehaviour
 	}
 	
 	public string getRefreshCost() {
-		string cost = ""+getRefreshCostInInteger();
-		return cost;
+		return ""+getRefreshCostInInteger();
 	}
 	
 	public int getRefreshCostInInteger() {
@@ -119,9 +118,6 @@ public class sbPopupFriendDropButton : MonoBehaviour
 
 	private void RefreshState() {
 		checkDateTime();
-		Color fullAlpha = new Color();
-		fullAlpha.a = 1;
-
 		if (_isLocked) {
             DateTime currentTime = DateTime.Now;
 			DateTime futureTime  = _sbFacebookFriend.timeOfHelp.AddHours(sbGameData.hoursToRefillFriend);

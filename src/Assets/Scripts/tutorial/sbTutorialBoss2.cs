@@ -41,15 +41,15 @@ public class sbTutorialBoss2 : sbTutorial
     protected override void OnEnable()
     {
         base.OnEnable();
-        sbLevelBoss.Instance.onBossRegainLife += new System.Action(OnBossRegainLife);
-        sbLevelBoss.Instance.onBossNextLevel += new System.Action(OnBossNextlevel);
+        sbLevelBoss.Instance.onBossRegainLife += OnBossRegainLife;
+        sbLevelBoss.Instance.onBossNextLevel += OnBossNextlevel;
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
-        sbLevelBoss.Instance.onBossRegainLife -= new System.Action(OnBossRegainLife);
-        sbLevelBoss.Instance.onBossNextLevel -= new System.Action(OnBossNextlevel);
+        sbLevelBoss.Instance.onBossRegainLife -= OnBossRegainLife;
+        sbLevelBoss.Instance.onBossNextLevel -= OnBossNextlevel;
     }
 
     void OnBossRegainLife()

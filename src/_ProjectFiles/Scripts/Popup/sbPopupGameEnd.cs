@@ -187,7 +187,7 @@ public class sbPopupGameEnd : sbPopup
 	
 	private void AddScoreFXToText(GameObject textGameObject)
 	{
-		GameObject textFXgameObject = (GameObject) NGUITools.AddChild(textGameObject, Resources.Load<GameObject>("Game/FX-Score"));
+		GameObject textFXgameObject = NGUITools.AddChild(textGameObject, Resources.Load<GameObject>("Game/FX-Score"));
 		ParticleSystem textFX1 = textFXgameObject.transform.FindChild("Particle System").gameObject.GetComponent<ParticleSystem>();
 		textFX1.renderer.material.renderQueue = 3500;
 		

@@ -34,7 +34,7 @@ public class sbPopupGameIntro : sbPopup
 			mainGoalLabel.gameObject.SetActive(true);
 			mainGoalLabel.text = Localization.instance.Get("adventure_goal_puzzle");
 			
-			sbLevelPuzzle.Goal goal = (sbLevelPuzzle.Goal) (int)Enum.Parse(typeof(sbLevelPuzzle.Goal), level.Attributes.GetNamedItem("bonusGoal").Value);
+			sbLevelPuzzle.Goal goal = (sbLevelPuzzle.Goal)Enum.Parse(typeof(sbLevelPuzzle.Goal), level.Attributes.GetNamedItem("bonusGoal").Value);
 			string goalString = "adventure_secondGoal"+((int)goal+1).ToString("D2");
 			if(goal == sbLevelPuzzle.Goal.ammo || 
 			   goal == sbLevelPuzzle.Goal.bubbles){

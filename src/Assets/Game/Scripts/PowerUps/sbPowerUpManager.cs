@@ -102,7 +102,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 	public void OnPowerupUndo() {
 		if(sbPowerUp.undo.CanBuy() == false) return;
 		if(onPowerUpClickEvent != null)
-			onPowerUpClickEvent((sbPowerUp)sbPowerUp.undo);
+			onPowerUpClickEvent(sbPowerUp.undo);
 		StartCoroutine(DoUndo());
 	}
 	
@@ -117,7 +117,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 		numOfPowerUpsUsedInLevel += sbPowerUp.extraDrop.isSelected ? 1 : -1;
 		
 		if(onPowerUpClickEvent != null)
-			onPowerUpClickEvent((sbPowerUp)sbPowerUp.extraDrop);
+			onPowerUpClickEvent(sbPowerUp.extraDrop);
 	}
 	
 	public void OnPowerupTransmute() {
@@ -127,7 +127,7 @@ public class sbPowerUpManager : SingletonMonoBehaviour<sbPowerUpManager> {
 		if(sbPowerUp.transmute.isSelected && sbPowerUp.extraDrop.isSelected) sbPowerUp.extraDrop.SetSelected(false);
 		
 		if(onPowerUpClickEvent != null)
-			onPowerUpClickEvent((sbPowerUp)sbPowerUp.transmute);
+			onPowerUpClickEvent(sbPowerUp.transmute);
 	}
 	
 	void HandleClickedCell(sbBubble clickedBubble) {

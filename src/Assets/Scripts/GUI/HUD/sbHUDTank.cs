@@ -53,7 +53,7 @@ public class sbHUDTank :  SingletonMonoBehaviour<sbHUDTank>
 
 			nextPosition = dropsLevel.localPosition;
 			//Calculate the new height of the drops
-			float maxAmmo = (float)SingletonMonoBehaviour<sbLevel>.Instance.maxAmmo;
+			float maxAmmo = SingletonMonoBehaviour<sbLevel>.Instance.maxAmmo;
 			nextPosition.y = _tankBottomPos + _tankHeight * (Mathf.Min(maxAmmo, _ammoCount) / maxAmmo);
 
 			dropsLabel.text = _ammoCount.ToString( );
@@ -69,7 +69,7 @@ public class sbHUDTank :  SingletonMonoBehaviour<sbHUDTank>
 
 		nextPosition = dropsLevel.localPosition;
 		//Calculate the new height of the drops
-		float maxAmmo = (float)SingletonMonoBehaviour<sbLevel>.Instance.maxAmmo;
+		float maxAmmo = SingletonMonoBehaviour<sbLevel>.Instance.maxAmmo;
 		nextPosition.y = _tankBottomPos + _tankHeight * (Mathf.Min(maxAmmo, _ammoCount) / maxAmmo);
 
 		dropsLabel.text = _ammoCount.ToString( );
