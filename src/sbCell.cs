@@ -85,7 +85,7 @@ public class sbCell : MonoBehaviour
         if (sbLevel.Instance is sbLevelEditor)
         {
             BoxCollider collider = cell.gameObject.AddComponent<BoxCollider>();
-            collider.size = new Vector3(128f, 128f, 1f);
+            collider.size = new Vector3(sbLevel.cellSize, sbLevel.cellSize, 1f);
         }
         cell.UpdateSprite();
         return cell;

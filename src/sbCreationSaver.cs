@@ -22,7 +22,7 @@ public class sbCreationSaver : MonoBehaviour
 
     private void ResetGoals()
     {
-        sbEditorData.Instance.StoreCurrentLevelGoals(0, 10, 10); // reset goals.
+        sbEditorData.Instance.StoreCurrentLevelGoals(0, sbEditorData.blankTankAmmo, sbEditorData.blankTankAmmo); // reset goals.
 
     }
 

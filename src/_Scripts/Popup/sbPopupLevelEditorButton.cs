@@ -128,7 +128,7 @@ public class sbPopupLevelEditorButton : MonoBehaviour
 	/// </summary>
 	public void RefreshState()
 	{
-		if (_index == -99) // Create a level
+		if (_index == sbPopupLevelEditor.FAKE_ID_FOR_CREATE_LEVEL_ITEM) // Create a level
 		{
 			CreateDescription.gameObject.SetActive(true);
 			

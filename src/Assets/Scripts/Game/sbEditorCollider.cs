@@ -12,7 +12,7 @@ public class sbEditorCollider : MonoBehaviour
 	{
 		gameObject.transform.localPosition = new Vector3(0, 0, 0);
 		gameObject.transform.localScale = new Vector3(1, 1, 1);
-		gameObject.AddComponent<BoxCollider>().size = new Vector3(128 * (SingletonMonoBehaviour<sbLevel>.Instance.gridSize.x + 2), 128 * 
+		gameObject.AddComponent<BoxCollider>().size = new Vector3(sbLevel.cellSize * (SingletonMonoBehaviour<sbLevel>.Instance.gridSize.x + 2), sbLevel.cellSize * 
 			(SingletonMonoBehaviour<sbLevel>.Instance.gridSize.y + 2), 1);
 	}
 	

@@ -40,7 +40,7 @@ public class sbElement : sbCell
 
 		if (SingletonMonoBehaviour<sbLevel>.Instance != null && SingletonMonoBehaviour<sbLevel>.Instance.levelType == sbLevel.LevelType.editor)
 		{
-			cell.gameObject.AddComponent<BoxCollider>().size = new Vector3(128, 128, 1);
+			cell.gameObject.AddComponent<BoxCollider>().size = new Vector3(sbLevel.cellSize, sbLevel.cellSize, 1);
 		}
 		string elementName = sbTools.Capitalize(elementType.ToString()) + (cell.isFlippable ? elementState.ToString() : string.Empty);
 		cell.element = NGUITools.AddChild(cell.gameObject, (GameObject)Resources.Load("Game/" + elementName));

@@ -195,7 +195,7 @@ public class sbLevelSurvival : sbLevel {
 		}
 		
 		// if this is the third step, give a chance fora critical drops
-		if(numOfCombos % 3 == 0 && 
+		if(numOfCombos % extraDropCombos == 0 && 
 		   sbGadget.gadgets[sbGadget.Type.criticalDrops].isEnabled && 
 		   UnityEngine.Random.Range(0, 100) < sbGadget.gadgets[sbGadget.Type.criticalDrops].effectValue )
 		{

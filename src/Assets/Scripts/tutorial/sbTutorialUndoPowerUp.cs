@@ -7,9 +7,9 @@ public class sbTutorialUndoPowerUp : sbTutorial
 		switch (_state)
 		{
 		case 0:
-			if (SingletonMonoBehaviour<sbLevel>.Instance.ammo < 2)
+			if (SingletonMonoBehaviour<sbLevel>.Instance.ammo < sbLevel.minimunSafeDropAmount)
 			{
-				SingletonMonoBehaviour<sbLevel>.Instance.ammo = 2;
+				SingletonMonoBehaviour<sbLevel>.Instance.ammo = sbLevel.minimunSafeDropAmount;
 				SingletonMonoBehaviour<sbHUDTank>.Instance.UpdateAmmo(0.5f);
 			}
 			sbPowerUp.undo.SetVisible(false);

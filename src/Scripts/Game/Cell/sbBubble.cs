@@ -64,7 +64,7 @@ public class sbBubble : sbCell
         bubble.animator = (model.GetComponent<Animator>());
 
         BoxCollider boxCollider = bubble.gameObject.AddComponent<BoxCollider>();
-        boxCollider.size = new Vector3(128, 128, 1);
+        boxCollider.size = new Vector3(sbLevel.cellSize, sbLevel.cellSize, 1);
 
         bubble.bubbleParts = bubble.animator.GetComponent<sbBubbleParts>();
 

@@ -21,7 +21,7 @@ public class sbBubbleEditor : sbBubble
         sbBubbleEditor.bubble = NGUITools.AddChild(bubble.gameObject, Resources.Load("Game/BubbleEditor") as GameObject);
 
         BoxCollider boxCollider = bubble.gameObject.AddComponent<BoxCollider>();
-        boxCollider.size = new Vector3(128, 128, 1);
+        boxCollider.size = new Vector3(sbLevel.cellSize, sbLevel.cellSize, 1);
 
         bubble.bubbleParts = sbBubbleEditor.bubble.GetComponent<sbBubbleParts>();
 

@@ -73,7 +73,7 @@ public class sbTileManager : SingletonMonoBehaviour<sbTileManager>
 	{
 		if (sbLevel.Instance != null && sbLevel.Instance.levelType != sbLevel.LevelType.editor)
 		{
-			if (sbLevel.Instance.ammo < 2 && sbLevel.Instance.levelStatus == sbLevel.LevelStatus.inProgress)
+			if (sbLevel.Instance.ammo < sbLevel.minimunSafeDropAmount && sbLevel.Instance.levelStatus == sbLevel.LevelStatus.inProgress)
 			{
 				SingletonMonoBehaviour<sbTileManager>.Instance.special.enabled = true;
 
