@@ -68,7 +68,7 @@ public class sbPopupStore : sbPopup
 			button.coinIcon.MakePixelPerfect();
 			
 			// Translated NAME
-			button.nameKey = Localization.instance.Get(productsArray[i].id + "_name");
+			button.displayName = Localization.instance.Get(productsArray[i].id + "_name");
 			
 			// Set by hard coded data
 			button.coinValue = sbGameData.coinPacks[i];

@@ -5,7 +5,7 @@ public class sbPopupStoreButton : MonoBehaviour
 	public sbPopupStore popupStore;
 	
 	public string id;
-	public string nameKey;
+	public string displayName;
 	public string price;
 	public int coinValue;
 	

@@ -13,8 +13,8 @@ public class sbPopupEditorMenu : sbPopup {
 	public GameObject buttonSaveNo;
 	
 	void OnEnable() {
-		int currentMapIndex = sbEditorData.Instance.currentLevelId;
-		levelName.text = string.Format(Localization.instance.Get("editor_level_name_prefix"), currentMapIndex.ToString("D2"));
+		int currentMapId = sbEditorData.Instance.currentLevelId;
+		levelName.text = string.Format(Localization.instance.Get("editor_level_name_prefix"), currentMapId.ToString("D2"));
 		if (sbEditorData.Instance.GetCurrentMapScore() > 0 && !SingletonMonoBehaviour<sbCreationManager>.Instance.IsDirty) {
 			mainGoal.text = string.Format(Localization.instance.Get("editor_tank_size"), sbEditorData.Instance.GetCurrentMapTankAmmo());
 			bonusGoal.text = string.Format(Localization.instance.Get("editor_best_score"), sbEditorData.Instance.GetCurrentMapScore());

@@ -7,7 +7,7 @@ public class sbLevelSelectionMenu : MonoBehaviour {
 	public Color[] backgroundColor;												// Array of back ground colors
 			
 	private GameObject _sharePopup;												// Store the share popup that is added
-	private GameObject _world;													// The worldsper
+	private GameObject _world;													// The world
 	private bool _isLevelLoading;
 	private Vector3 _scaleIncrement = new Vector3(0.02f,0.02f,0);				// Increment the scale of the world over time when level is loaded, creates a zoom in effect when leaving the menu
 	private float _scaleLimit = 1.75f;											// Max scale a world can zoom in too

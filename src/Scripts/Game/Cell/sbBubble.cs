@@ -154,8 +154,8 @@ public class sbBubble : sbCell
         animator.SetInteger("Size", bubbleSize);
         animator.SetInteger("Type", (int)bubbleType);
 
-        CircleCollider2D radius = (CircleCollider2D) hitCollider;
-		radius.radius = Mathf.Max(15,bubbleSize *15) /100.0f;
+        CircleCollider2D circleCollider = (CircleCollider2D) hitCollider;
+		circleCollider.radius = Mathf.Max(15,bubbleSize *15) /100.0f;
     }
     
     public void IncreaseBubbleSize(int incSize = 1)

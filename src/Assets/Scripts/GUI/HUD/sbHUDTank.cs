@@ -84,10 +84,10 @@ public class sbHUDTank :  SingletonMonoBehaviour<sbHUDTank>
 		{
 			Vector3 vPos = new Vector3();
 			vPos.y = _tankHeight* ((float)i / (float)SingletonMonoBehaviour<sbLevel>.Instance.maxAmmo) + (0.284f);
-			GameObject go = (GameObject)NGUITools.AddChild(GameObject.Find("FrontSprite").gameObject, Resources.Load("Game/HUD-TankMark") as GameObject);
-			float offset = 0.78557f + 0.023f * vPos.y ;
+			GameObject go = NGUITools.AddChild(GameObject.Find("FrontSprite").gameObject, Resources.Load("Game/HUD-TankMark") as GameObject);
+			float scale = 0.78557f + 0.023f * vPos.y ;
 			vPos.x = 0.00797f * vPos.y - 0.00738f;
-			go.transform.localScale = new Vector3(offset, offset);
+			go.transform.localScale = new Vector3(scale, scale);
 			go.transform.localPosition = vPos;
 		}
 	}

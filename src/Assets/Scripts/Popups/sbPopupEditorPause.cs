@@ -20,8 +20,8 @@ public class sbPopupEditorPause : sbPopup {
         bool buttonBuilderActive = _userOwnsTheLevel && sbGameData.Instance.isEditorUnlocked;
         buttonBuilder.SetActive(buttonBuilderActive);
 
-		int currentMapIndex = sbEditorData.Instance.currentLevelId;
-		levelName.text = string.Format(Localization.instance.Get("editor_level_name_prefix"), currentMapIndex.ToString("D2"));
+		int currentMapId = sbEditorData.Instance.currentLevelId;
+		levelName.text = string.Format(Localization.instance.Get("editor_level_name_prefix"), currentMapId.ToString("D2"));
 		if (sbEditorData.Instance.GetCurrentMapScore() > 0) {
 			mainGoal.text = string.Format(Localization.instance.Get("editor_tank_size"), sbEditorData.Instance.GetCurrentMapTankAmmo());
 			bonusGoal.text = string.Format(Localization.instance.Get("editor_best_score"), sbEditorData.Instance.GetCurrentMapScore());
