@@ -39,10 +39,11 @@ public class sbPopupGadgetsButton : MonoBehaviour
 	{
 		if(_gadget.state == sbGadget.State.enabled)
 		{
-			_tempColor.r = enabledColor_2.r + _colorDifferenceToAddForEnabledAnimation.r * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
-			_tempColor.g = enabledColor_2.g + _colorDifferenceToAddForEnabledAnimation.g * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
-			_tempColor.b = enabledColor_2.b + _colorDifferenceToAddForEnabledAnimation.b * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
-			_tempColor.a = enabledColor_2.a + _colorDifferenceToAddForEnabledAnimation.a * (1 + (float)System.Math.Sin(_animationPosition)) / 2;
+			float pulse = (1 + (float)System.Math.Sin(_animationPosition)) / 2;
+			_tempColor.r = enabledColor_2.r + _colorDifferenceToAddForEnabledAnimation.r * pulse;
+			_tempColor.g = enabledColor_2.g + _colorDifferenceToAddForEnabledAnimation.g * pulse;
+			_tempColor.b = enabledColor_2.b + _colorDifferenceToAddForEnabledAnimation.b * pulse;
+			_tempColor.a = enabledColor_2.a + _colorDifferenceToAddForEnabledAnimation.a * pulse;
 			icon.color = _tempColor;
 
 			_animationPosition += DegreeToRadian((6.5f));
